@@ -243,6 +243,7 @@ public class SocketTimer : MonoBehaviour
                                 receivedTimeFromServer = secondsLeft;
                                 receivedAtTime = Time.realtimeSinceStartup;
                                 isTimerActive = true;
+                                StartLocalTimerCountdown(secondsLeft);
 
                                 // The handler is chosen by the selected game name, and nothing is
                                 // set when no case matches.

@@ -131,7 +131,7 @@ namespace FunAB
                 {
                     yield break;
                 }
-                AddBet();  // Call the method to add bets
+                OnBetButtonClicked();  // Call the method to add bets
                 yield return new WaitForSeconds(0.25f);  // Adjust the bet interval here
             }
         }
@@ -286,7 +286,7 @@ namespace FunAB
                 UIManager.Instance.CancelSpecificBet.gameObject.SetActive(false);
             }
             else 
-                SetCurrentBetAmountOnChips(); // Update chips based on the new bet amount
+                RebuildChipsFromAmount(this.betAmount); // Update chips based on the new bet amount
             
         }
 

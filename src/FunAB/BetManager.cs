@@ -301,19 +301,13 @@ namespace FunAB
             // ✅ Deduct coins and restore bets
             foreach (BetData rebetData in playerRebetsBets)
             {
-                // Appends without merging, so rebetting onto spots that already hold stakes can
-                // leave two entries for the same BetAmount.
-                playerBets.Add(new BetData
-                {
-                    bet = rebetData.bet,
-                    amount = rebetData.amount
-                });
+                AddBets(rebetData.bet, rebetData.amount);
 
                 // ✅ Deduct coins again for rebet
                 PlayerData.Instance.SubtractCoins(rebetData.amount);
 
                 // ✅ Ensure visual bet updates
-                rebetData.bet.RebuildChipsFromAmount(rebetData.amount);
+                rebetData.bet.RebuildChipsFromAmount(rebetData.bet.betAmount + rebetData.amount);
 
             }
 
@@ -579,10 +573,9 @@ namespace FunAB
             {
                 lastSelectedBet.BackBetAmount(lastSelectedBet.betAmount, true); // ✅ Refund only the specific bet
                 lastSelectedBet.betAmount = 0f;
-                lastSelectedBet.SetCurrentBetAmountOnChips();
 
                 // ✅ Ensure all visual elements are removed
-                foreach (Transform child in lastSelectedBet.transform)
+                foreach (Transform child in lastSelectedBet.chipsParrent)
                 {
                     Destroy(child.gameObject);
                 }

@@ -7,12 +7,12 @@ using UnityEngine.Networking;
 using UnityEngine.UI;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using static BetAmount;
+using static FunRoulette.BetAmount;
 using static UnityEngine.GraphicsBuffer;
 using UnityEngine.SceneManagement;
-using static GameHistoryHandler;
+using static FunRoulette.GameHistoryHandler;
 using DG.Tweening;
-using static UIManager;
+using static FunRoulette.UIManager;
 using System.Linq;
 using AnotherFileBrowser.Windows;
 

@@ -287,6 +287,21 @@ namespace FunRoulette{
         }
 
 
+        /// <summary>
+        /// Doubles every stake: a negative BackBetAmount adds the amount to the spot and takes the
+        /// same coins, then UpdateBetAmount doubles the entry. The copy avoids changing playerBets
+        /// while looping over it.
+        /// </summary>
+        public void DoubleBet()
+        {
+            foreach (BetData bet in playerBets.ToList())
+            {
+                bet.bet.BackBetAmount(-bet.amount, true);
+                UpdateBetAmount(bet.bet, bet.amount);
+            }
+            UIManager.Instance.SetTotalBetPlacedValue();
+        }
+
         public float GetTotalBetAmount()
         {
             float totalAmount = 0f;

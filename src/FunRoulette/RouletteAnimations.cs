@@ -34,7 +34,6 @@ namespace FunRoulette
         private Dictionary<GameObject, Vector3> originalPositions = new Dictionary<GameObject, Vector3>();
         public Button ScaleTable;
         public float tableScaleValue = 1.07f;
-        public BetMoveRoullete betMoveRoullete;
         [Header("Assign the target object to scale")]
         public Transform RoulletetargetObject;
 
@@ -131,7 +130,7 @@ namespace FunRoulette
                 Table.transform.DOScale(tableScaleValue, tablemoveDuration).SetEase(Ease.InOutSine);
                 UIManager.Instance.isRouletteScaled = true;
 
-                UIManager.Instance.SetBackRouletteScale();
+                UIManager.Instance.SetBackTableScale();
             }
             else if (!UIManager.Instance.isZoomedOn)
                 Debug.Log("Button is OFF. Enable it to move the Roulette object.");

@@ -47,6 +47,7 @@ namespace FunRoulette
 
         // scalling flag
         public bool isTableScaled = false;
+        public bool isRouletteScaled = false;
         public bool hasScaledTable = false; // Flag to track if table has been scaled
 
         public Button[] m_BetableButtons;
@@ -691,7 +692,7 @@ namespace FunRoulette
                 ShowNotEnoughCoins();
                 return;
             }
-
+            BetManager.Instance.DoubleBet();
         }
         private void OnRebetButtonClicked()
         {

@@ -11,7 +11,6 @@ using SELSAVIO;
 using Firebase;
 using Firebase.Database;
 using UnityEngine.UI;
-using GameData.Scripts.Roulette;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
 
@@ -190,6 +189,7 @@ namespace FunTarget
                     Debug.Log($"✅ WinnerNo: {response.winnerno}");
 
                     m_WinNumber = int.Parse(response.winnerno);
+                    UIManager.Instance.roulette.SetInitialAnim(m_WinNumber);
 
                     if (response.draws != null)
                     {

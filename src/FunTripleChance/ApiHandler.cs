@@ -224,7 +224,7 @@ namespace FunTripleChance
                         {
                             m_WinNumberTriple[i] = int.Parse(parts[i]);
                         }
-                        string combinedWinTriple = string.Join("-", m_WinNumberTriple);
+                        string combinedWinTriple = string.Join("", m_WinNumberTriple);
                         UIManager.Instance.spineTripleFunController.SetInitialAnim(combinedWinTriple);
                         Debug.Log("✅ WinNumberTriple stored: " + combinedWinTriple);
                     }

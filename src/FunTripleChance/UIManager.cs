@@ -760,7 +760,7 @@ namespace FunTripleChance
 
         }
         /// <summary>
-        /// Only checks funds and reports a shortfall; nothing is doubled here.
+        /// Checks funds and reports a shortfall, else doubles every stake.
         /// </summary>
         private void OnDoubleButtonClicked()
         {
@@ -770,6 +770,7 @@ namespace FunTripleChance
               Instance.ShowNotEnoughCoins();
                 return;
             }
+            BetManager.Instance.DoubleBet();
         }
 
         /// <summary>

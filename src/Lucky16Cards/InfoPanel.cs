@@ -330,8 +330,7 @@ namespace Lucky16Cards
             // rows.
             string selectedTicketId = GameHistoryData.currentlySelected.GetTicketId();
 
-            // This handler checks the "UserId" key, while the claim paths below read "user_id".
-            // The two keys are read separately.
+            // This handler checks the "UserId" key, while Claim ticket below reads "user_id".
             if (!PlayerPrefs.HasKey("UserId"))
             {
                 Debug.LogWarning("User ID not found in PlayerPrefs.");
@@ -553,9 +552,7 @@ namespace Lucky16Cards
 
         IEnumerator AllClaimCoroutine()
         {
-            // The claim request uses the "user_id" key. If that key is absent, GetString returns
-            // an empty string and the request is still sent.
-            string userId = PlayerPrefs.GetString("user_id");
+            string userId = PlayerPrefs.GetString("UserId");
             string url = m_BaseUrl + "/allclaimbet";
 
             AllClaimRequest requestData = new AllClaimRequest(userId, gameId);

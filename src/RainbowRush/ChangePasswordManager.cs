@@ -53,18 +53,18 @@ namespace RainbowRush
                 return;
             }
 
-            if (!PlayerPrefs.HasKey("user_id"))
+            if (!PlayerPrefs.HasKey("UserId"))
             {
                 ShowMessage("User not logged in.", Color.red);
                 return;
             }
 
-            int userId = PlayerPrefs.GetInt("user_id");
+            string userId = PlayerPrefs.GetString("UserId");
             StartCoroutine(ChangePassword(userId, m_OldPassword.text, m_NewPassword.text, m_ConfirmPassword.text));
         }
 
         //  Call Change Password API
-        private IEnumerator ChangePassword(int userId, string oldPass, string newPass, string confirmPass)
+        private IEnumerator ChangePassword(string userId, string oldPass, string newPass, string confirmPass)
         {
             SetChangePasswordState(false, "Changing password...");
 

@@ -385,6 +385,7 @@ namespace RainbowRush
             // Only emit if game exists in PlayerPrefs
             if (SELSAVIO.GameDataManager.IsGameAvailable(gameInfo.gameName))
             {
+                PlayerPrefs.SetString("SelectedGame", gameInfo.gameName);
                 SocketTimer.Instance.EmitSocketTimerPayload();
             }
 

@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -234,6 +235,8 @@ namespace ZeroRoulette
                     betAmount += BetManager.Instance.currentBetAmount;
                 }
 
+                if (IsNeighbourBet)
+                    DistributeChipsToNeighbourNumbers(BetManager.Instance.currentBetAmount);
                 SetCurrentBetAmountOnChips();
                 BetManager.Instance.SetLastSelectedBet(this);
             }
@@ -248,9 +251,9 @@ namespace ZeroRoulette
 
         public void SetCurrentBetAmountOnChips()
         {
-            if (IsNeighbourBet)
+            // Neighbour and special spots show their chips on their targets, not on themselves.
+            if (IsNeighbourBet || useSpecialNeighbour)
             {
-                DistributeChipsToNeighbourNumbers(BetManager.Instance.currentBetAmount);
                 UIManager.Instance.SetTotalBetPlacedValue();
                 return;
             }
@@ -335,10 +338,21 @@ namespace ZeroRoulette
 
         /// <summary>
         /// The stack is destroyed only when the amount is exactly zero. A float that lands near
-        /// zero keeps a chip showing, and a stack that is already null throws here.
+        /// zero keeps a chip showing, and a stack that is already null throws here. Neighbour and
+        /// special spots hold no stake of their own: it comes off the spots their chips went to.
         /// </summary>
         public void BackBetAmount(float betAmount, bool addCoins)
         {
+            if (IsNeighbourBet || useSpecialNeighbour)
+            {
+                if (addCoins)
+                    PlayerData.Instance.AddCoins(betAmount);
+                var targets = useSpecialNeighbour ? BetAmountTargets : BetValues.Select(v => FindSingleNumberButton(Mathf.Approximately(v, 37f) ? "37" : ((int)v).ToString())).ToList();
+                foreach (var target in targets)
+                    target?.BackBetAmount(betAmount / targets.Count, false);
+                UIManager.Instance.SetTotalBetPlacedValue();
+                return;
+            }
             this.betAmount -= betAmount;
             if (addCoins)
                 PlayerData.Instance.AddCoins(betAmount);
@@ -349,8 +363,6 @@ namespace ZeroRoulette
             }
             else
             {
-                // On a neighbour spot this re-spreads the current chip value instead of refreshing
-                // its own label.
                 SetCurrentBetAmountOnChips();
             }
         }
@@ -395,19 +407,24 @@ namespace ZeroRoulette
                 // Refund coins
                 if (BetButton.interactable)
                 {
-                    PlayerData.Instance.AddCoins(betAmount);
+                    // Only this spot's own stake is refunded; chips that a neighbour or special
+                    // spot spread here stay with it.
+                    float stake = BetManager.Instance.playerBets.Where(b => b.bet == this).Sum(b => b.amount);
+                    PlayerData.Instance.AddCoins(stake);
 
                     // Every entry recorded for this spot is dropped, so no partial amount is left
                     // in BetManager for it.
                     BetManager.Instance.playerBets.RemoveAll(b => b.bet == this);
 
                     // Reset betAmount and destroy the currentChips
-                    betAmount = 0;
-                    if (currentChips != null)
+                    betAmount -= stake;
+                    if (betAmount == 0 && currentChips != null)
                     {
                         Destroy(currentChips.gameObject);
                         currentChips = null;
                     }
+                    else if (betAmount != 0)
+                        SetCurrentBetAmountOnChips();
 
                     UIManager.Instance.SetTotalBetPlacedValue();
 

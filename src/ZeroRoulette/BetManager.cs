@@ -309,8 +309,6 @@ namespace ZeroRoulette
                 // Update bet amount on the active bet
                 if (previousBetData.bet.useSpecialNeighbour)
                 {
-                    previousBetData.bet.betAmount += previousBetData.amount;
-
                     int totalTargets = previousBetData.bet.BetAmountTargets.Count;
 
                     if (totalTargets > 0)
@@ -373,6 +371,21 @@ namespace ZeroRoulette
                 };
                 playerRebetsBets.Add(newBetData);
             }
+        }
+
+        /// <summary>
+        /// Places every pending stake once more, as the other games' DoubleBet does: taking a
+        /// negative amount back adds it to the spot and takes it off the coins.
+        /// </summary>
+        public void DoubleBet()
+        {
+            foreach (var betData in playerBets.ToList())
+            {
+                float amount = betData.amount;
+                betData.bet.BackBetAmount(-amount, true);
+                UpdateBetAmount(betData.bet, amount);
+            }
+            UIManager.Instance.SetTotalBetPlacedValue();
         }
 
         /// <summary>
@@ -611,15 +624,16 @@ namespace ZeroRoulette
         }
 
         /// <summary>
-        /// Refunds the last selected spot's own amount, passing true, zeroes it, and removes every
-        /// entry for that spot. It does nothing when no spot is selected.
+        /// Refunds the last selected spot's recorded amount (a neighbour or special spot holds no
+        /// betAmount of its own), passing true, zeroes it, and removes every entry for that spot.
+        /// It does nothing when no spot is selected.
         /// </summary>
         public void CancelSpecificBet ()
         {
             if (lastSelectedBet != null)
             {
                 // Return bet amount
-                lastSelectedBet.BackBetAmount(lastSelectedBet.betAmount, true);
+                lastSelectedBet.BackBetAmount(playerBets.Find(b => b.bet == lastSelectedBet)?.amount ?? lastSelectedBet.betAmount, true);
                 lastSelectedBet.betAmount = 0f;
                 lastSelectedBet.SetCurrentBetAmountOnChips();
 

@@ -652,6 +652,7 @@ namespace ZeroRoulette
                 Instance.ShowNotEnoughCoins();
                 return;
             }
+            BetManager.Instance.DoubleBet();
         }
         private void OnRebetButtonClicked()
         {
@@ -752,6 +753,9 @@ namespace ZeroRoulette
                     Mathf.Lerp(0f, 1f, t) :
                     Mathf.Lerp(1f, 0f, t);
 
+                foreach (Image img in betAmount.BetHighligts)
+                    img.color = SetAlpha(img.color, alpha);
+
                 if (t >= 1f)
                 {
                     fadingIn = !fadingIn;
@@ -798,6 +802,10 @@ namespace ZeroRoulette
                             StopCoroutine(glowCoroutines[btnName]);
                             glowCoroutines.Remove(btnName);
                         }
+
+                        if (betAmount != null)
+                            foreach (Image img in betAmount.BetHighligts)
+                                img.color = SetAlpha(img.color, 0f);
 
                         return;
                     }
