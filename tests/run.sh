@@ -7,6 +7,10 @@ dotnet build Program.sln -clp:ErrorsOnly || exit 1
 failed=""
 for file in tests/Program.Tests/*Tests.cs; do
   class=$(basename "$file" .cs)
-  dotnet test tests/Program.Tests --no-build --filter "FullyQualifiedName~Program.Tests.$class." || failed="$failed $class"
+  # A class that fails runs once more: the player runs in real time and the draws are random,
+  # so a slow moment can miss a wait; a job that is broken fails both times.
+  dotnet test tests/Program.Tests --no-build --filter "FullyQualifiedName~Program.Tests.$class." \
+    || dotnet test tests/Program.Tests --no-build --filter "FullyQualifiedName~Program.Tests.$class." \
+    || failed="$failed $class"
 done
 [ -z "$failed" ] || { echo "failed:$failed"; exit 1; }

@@ -36,7 +36,7 @@ namespace Program.Tests
 
         static void TakeLeftoverWin() => Api("/take", new { id = "1001", gameId = "g-triplefun" });
 
-        /// <summary>Enters Triple Fun from the lobby (logging in if needed) with SECONDS left in the round.</summary>
+        /// <summary>Enters Triple Fun from the lobby (logging in if needed) with SECONDS left in the round, with 5000 unless TAKELEFTOVER is off.</summary>
         void Enter(int seconds, bool takeLeftover = true)
         {
             for (int attempt = 1; ; attempt++)
@@ -44,7 +44,11 @@ namespace Program.Tests
                 if (PlayerFixture.Scene == "FunTripleChance") m_Game.Load("MainMenu");
                 if (PlayerFixture.Scene != "MainMenu") m_Game.LogIn();
                 RoundEndsIn(seconds + 2);
-                if (takeLeftover) TakeLeftoverWin();
+                if (takeLeftover)
+                {
+                    TakeLeftoverWin();
+                    m_Game.Store.UserById("1001").balance = 5000;
+                }
                 m_Game.Run("click FunTripleChance");
                 m_Game.Run("click FunTripleChance");
                 if (m_Game.WaitFor(() => PlayerFixture.Scene == "FunTripleChance", 8)) break;
