@@ -103,6 +103,7 @@ namespace Example
                 if (spot.BetValues.Count == 1)
                 {
                     spot.BetHighligts.Add(Add<Image>("Highlight", spot.transform));
+                    spot.BetHighligts[0].color = Color.clear;
                     glows.Add(spot.BetButton);
                 }
             }

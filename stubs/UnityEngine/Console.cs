@@ -125,11 +125,17 @@ namespace UnityEngine
             return null;
         }
 
+        // The pointer stays over what it last clicked or held until a later command targets another object.
         static PointerEventData PointerDown(GameObject go, PointerEventData.InputButton button)
         {
-            EventSystem.pointerObject = go;
+            var over = EventSystem.pointerObject;
             var data = new PointerEventData(EventSystem.current) { button = button, pointerEnter = go, pointerPress = go, rawPointerPress = go, eligibleForClick = true };
-            ExecuteEvents.ExecuteHierarchy<IPointerEnterHandler>(go, data, (h, d) => h.OnPointerEnter((PointerEventData)d));
+            if (over != go)
+            {
+                if (!IsNull(over)) ExecuteEvents.ExecuteHierarchy<IPointerExitHandler>(over, new PointerEventData(EventSystem.current) { pointerEnter = over }, (h, d) => h.OnPointerExit((PointerEventData)d));
+                EventSystem.pointerObject = go;
+                ExecuteEvents.ExecuteHierarchy<IPointerEnterHandler>(go, data, (h, d) => h.OnPointerEnter((PointerEventData)d));
+            }
             ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(go, data, (h, d) => h.OnPointerDown((PointerEventData)d));
             return data;
         }
@@ -139,8 +145,6 @@ namespace UnityEngine
             ExecuteEvents.ExecuteHierarchy<IPointerUpHandler>(go, data, (h, d) => h.OnPointerUp((PointerEventData)d));
             if (!IsNull(go) && go.activeInHierarchy)
                 ExecuteEvents.ExecuteHierarchy<IPointerClickHandler>(go, data, (h, d) => h.OnPointerClick((PointerEventData)d));
-            ExecuteEvents.ExecuteHierarchy<IPointerExitHandler>(go, data, (h, d) => h.OnPointerExit((PointerEventData)d));
-            EventSystem.pointerObject = null;
         }
 
         static bool IsNull(Object o) => Object.IsNull(o);
@@ -189,6 +193,7 @@ namespace UnityEngine
                     case Image im:
                         if (im.sprite != null) sb.Append(" (").Append(im.sprite.name).Append(')');
                         if (im.type == Image.Type.Filled || im.fillAmount < 1f) sb.Append(" fill=").Append(im.fillAmount.ToString("0.##", CultureInfo.InvariantCulture));
+                        if (im.color.a < 1f) sb.Append(" alpha=").Append(im.color.a.ToString("0.##", CultureInfo.InvariantCulture));
                         break;
                 }
             }

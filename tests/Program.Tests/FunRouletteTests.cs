@@ -75,7 +75,8 @@ namespace Program.Tests
             Assert.Equal("10", Text("m_TotalBetPlaced"));
             Assert.Equal("10990.00", Text("m_Coins"));
 
-            // While the pointer rests on a spot (a hold), the exe build shows its payout and refusals.
+            // While the pointer rests on a spot, the exe build shows its payout and refusals.
+            m_Game.Run("click Chip_10");
             Player.Execute("hold MBet_5 1");
             m_Game.Wait(0.2f);
             Assert.Equal("This is Straight Bet Win Points = Bet x 36", Text("m_BottomMessageBox"));
@@ -84,15 +85,11 @@ namespace Program.Tests
 
             m_Game.Run("click Chip_5000");
             m_Game.Run("click Bet_AllRed");
-            Player.Execute("hold Bet_AllRed 0.5");
-            m_Game.Wait(0.4f);
+            m_Game.Run("click Bet_AllRed");
             Assert.Equal("Maximum Bet Limit is 5000.", Text("m_BottomMessageBox"));
-            m_Game.Wait(0.3f);
             m_Game.Run("click Bet_Black");
-            Player.Execute("hold Bet_Odd 0.5");
-            m_Game.Wait(0.4f);
+            m_Game.Run("click Bet_Odd");
             Assert.Equal("Score Insufficient.", Text("m_BottomMessageBox"));
-            m_Game.Wait(0.3f);
             Assert.Equal(0, Spot("Bet_Odd").betAmount);
             Assert.Equal((11000 - 10000 - Spot("MBet_5").betAmount).ToString("F2"), Text("m_Coins"));
         }
