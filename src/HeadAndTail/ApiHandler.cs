@@ -258,6 +258,7 @@ namespace HeadAndTail
                 Debug.Log("App resumed. Re-fetching timer...");
 
                 if (timerCoroutine != null) StopCoroutine(timerCoroutine);
+                timerCoroutine = null;
 
                 UIManager.Instance.OnCloseButtonClicked();
                 StartGame();
@@ -270,6 +271,7 @@ namespace HeadAndTail
                 Debug.Log("Focus gained — resume or refresh timer");
 
                 if (timerCoroutine != null) StopCoroutine(timerCoroutine);
+                timerCoroutine = null;
 
                 UIManager.Instance.OnCloseButtonClicked();
                 StartGame();
@@ -281,11 +283,12 @@ namespace HeadAndTail
         }
 
         /// <summary>
-        /// Each call starts another continuity monitor without stopping the earlier one. Pause,
-        /// resume and focus events all call this, so several monitors can run at once.
+        /// Each call stops the earlier continuity monitor before starting a new one, so pause,
+        /// resume and focus events leave only one running.
         /// </summary>
         public void StartGame()
         {
+            if (internetMonitorCoroutine != null) StopCoroutine(internetMonitorCoroutine);
             internetMonitorCoroutine = StartCoroutine(CheckInternetAndTimerContinuity());
 
             // gameId is resolved before any request below, since each one puts it into its URL.
@@ -357,8 +360,8 @@ namespace HeadAndTail
 
         /// <summary>
         /// Accepts only "m:s" strings. For example, "0:25" becomes 25 seconds. If the parsed value
-        /// equals the current value, the countdown is left running so it does not drift or restart
-        /// mid-second. Any other format is logged and ignored.
+        /// equals the current value and a countdown is running, it is left running so it does not
+        /// drift or restart mid-second. Any other format is logged and ignored.
         /// </summary>
         private void ProcessTimeResponse(string json)
         {
@@ -376,7 +379,7 @@ namespace HeadAndTail
                         float newTime = minutes * 60 + seconds;
                         // Both values are whole numbers held in floats, so exact equality is
                         // reliable here.
-                        if (newTime != currentTime)
+                        if (newTime != currentTime || timerCoroutine == null)
                         {
                             currentTime = newTime;
 
@@ -1087,8 +1090,16 @@ namespace HeadAndTail
 
             if (request.result == UnityWebRequest.Result.Success)
             {
-                var response = JObject.Parse(request.downloadHandler.text);
-                float balance = float.TryParse(response["balance"]?.ToString() ?? "0", out float res) ? res : 0f;
+                float balance = 0f;
+                try
+                {
+                    var response = JObject.Parse(request.downloadHandler.text);
+                    balance = float.TryParse(response["balance"]?.ToString() ?? "0", out float res) ? res : 0f;
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError("Balance parse error: " + e.Message);
+                }
                 onBalanceReceived?.Invoke(balance);
             }
             else

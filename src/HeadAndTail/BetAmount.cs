@@ -131,7 +131,8 @@ namespace HeadAndTail
             if (ApiHandler.Instance.isExeBuild)
             {
                 isHoldUsed = false;
-                SoundManager.Instance.PlayBetSound();
+                // A short press on an open spot sounds in HandleSingleClick instead.
+                if (isHoldTriggered || !BetButton.interactable) SoundManager.Instance.PlayBetSound();
             }
             if (holdCoroutine != null)
             {
@@ -169,7 +170,8 @@ namespace HeadAndTail
             if (ApiHandler.Instance.isExeBuild)
             {
                 isHoldUsed = false;
-                SoundManager.Instance.PlayBetSound();
+                // A short press on an open spot sounds in HandleSingleClick instead.
+                if (isHoldTriggered || !BetButton.interactable) SoundManager.Instance.PlayBetSound();
             }
             // Stop hold coroutine
             if (holdCoroutine != null)
@@ -390,7 +392,7 @@ namespace HeadAndTail
                     UIManager.Instance.StopCancelGlow();
                 }
 
-                if (BetManager.Instance.GetTotalBetAmount() <= 1)
+                if (BetManager.Instance.GetTotalBetAmount() < 1)
                 {
                     if(ApiHandler.Instance.isExeBuild)
                     {
@@ -418,7 +420,7 @@ namespace HeadAndTail
         public void ForceStopHoldBet()
         {
             isHolding = false;
-            isHoldTriggered = false;
+            isHoldTriggered = true; // The release that follows then places no single-click bet
 
             if (holdCoroutine != null)
             {

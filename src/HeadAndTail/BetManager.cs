@@ -220,10 +220,7 @@ namespace HeadAndTail
             foreach (var bet in playerRebetsBets)
             {
 
-                BetData newBet = new BetData { bet = bet.bet, amount = bet.amount };
-                // Adds a new entry even if the spot already has one, so the list can then hold
-                // duplicates for one spot. GetTotalBetAmount still sums correctly.
-                playerBets.Add(newBet);
+                AddBets(bet.bet, bet.amount); // Merges into the spot's entry, if it has one
 
                 PlayerData.Instance.SubtractCoins(bet.amount); // Deduct from balance
                 bet.bet.betAmount += bet.amount;

@@ -217,10 +217,10 @@ namespace HeadAndTail
                 {
                     SoundManager.Instance.PlayLooseSound();
                 }
-                // This branch can play the loss sound a second time when a bet was also placed.
                 if (ApiHandler.Instance.isExeBuild)
                 {
-                    SoundManager.Instance.PlayLooseSound();
+                    // Sounds here only when no bet played it above.
+                    if (BetManager.Instance.GetTotalBetAmount() <= 0) SoundManager.Instance.PlayLooseSound();
                     UIManager.Instance.m_BottomMessageBox.text = "Game Over";
                     UIManager.Instance.m_TailBetGlow.SetActive(false);
                     UIManager.Instance.m_HeadBetGlow.SetActive(false);

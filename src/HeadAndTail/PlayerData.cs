@@ -109,6 +109,8 @@ namespace HeadAndTail
 
         private void UpdateCoinUI()
         {
+            // A running count-up would otherwise overwrite this value with its older target.
+            if (coinAnimationCoroutine != null) StopCoroutine(coinAnimationCoroutine);
             if (m_Coins != null)
             {
                 m_Coins.text = totalCoins.ToString("F2");

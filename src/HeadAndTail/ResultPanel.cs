@@ -23,6 +23,7 @@ namespace HeadAndTail
 
         private ApiConfig apiConfig;
         private Coroutine m_DayResultsCoroutine;
+        private UnityWebRequest m_DayResultsRequest;
         private string m_BaseUrl;
 
         private string m_DayResults = "/dayresults";
@@ -101,6 +102,7 @@ namespace HeadAndTail
             if (m_DayResultsCoroutine != null)
             {
                 StopCoroutine(m_DayResultsCoroutine);
+                m_DayResultsRequest?.Dispose(); // Its using block never ends once stopped
             }
 
             ClearResults();
@@ -133,6 +135,7 @@ namespace HeadAndTail
 
             using (UnityWebRequest request = UnityWebRequest.Get(url))
             {
+                m_DayResultsRequest = request;
                 yield return request.SendWebRequest();
 
                 if (request.result == UnityWebRequest.Result.Success)
@@ -167,6 +170,7 @@ namespace HeadAndTail
             // Runs whether or not the request succeeded, so the spinner is always hidden.
             SetLoading(false);
             m_DayResultsCoroutine = null;
+            m_DayResultsRequest = null;
         }
 
         private void PopulateResults(List<DayResult> results)

@@ -194,6 +194,30 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void Take_AStakePlacedWhileTheWinCountsUpLeavesTheCoinsShownLessTheStake()
+        {
+            Enter(25, 10000);
+            var draws = new[] { new { drawno = "head", drawqty = 2500, drawtotal = 2500 }, new { drawno = "tail", drawqty = 2500, drawtotal = 2500 } };
+            s_Http.PostAsJsonAsync(PlayerFixture.Address + "/api/app/createbet", new { userId = "1001", adminId = "", gameId = GameId, totalBet = "5000", draws }).GetAwaiter().GetResult();
+            Shift(25);
+            m_Game.Run("click m_CloseButton");
+            Assert.True(m_Game.WaitFor(() => PlayerFixture.Scene == "MainMenu"));
+            m_Game.Wait(1);
+            Play("click HeadAndTail", "click HeadAndTail");
+            Assert.True(m_Game.WaitFor(() => PlayerFixture.Scene == "HeadAndTail"));
+            int win = (int)Api($"/win?id=1001&gameId={GameId}")["winamount"];
+            Assert.True(m_Game.WaitFor(() => Interactable("m_TakeButton") && Coins == "5000.00"));
+
+            m_Game.Run("key Space");
+            Assert.True(m_Game.WaitFor(() => PlayerData.Instance.GetTotalCoins() == 5000 + win, 3));
+            m_Game.Run("click head");
+            m_Game.Wait(2.5f);
+
+            Assert.Equal("10", Text("head/totalBetPlaced"));
+            Assert.Equal((4990 + win).ToString("F2"), Coins);
+        }
+
+        [Fact]
         public void ReEntry_RestoresTheAcceptedBetsWithTheirGlows()
         {
             Enter(26);
