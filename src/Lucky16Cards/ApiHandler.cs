@@ -157,6 +157,7 @@ namespace Lucky16Cards
             {
                 Debug.Log("App resumed. Re-fetching timer...");
                 if (timerCoroutine != null) StopCoroutine(timerCoroutine);
+                timerCoroutine = null;
                 UIManager.Instance.OnCloseButtonClicked();
                 StartGame();
             }
@@ -168,6 +169,7 @@ namespace Lucky16Cards
             {
                 Debug.Log("Focus gained — resume or refresh timer");
                 if (timerCoroutine != null) StopCoroutine(timerCoroutine);
+                timerCoroutine = null;
                 UIManager.Instance.OnCloseButtonClicked();
                 StartGame();
             }
@@ -184,6 +186,7 @@ namespace Lucky16Cards
         /// </summary>
         public void StartGame()
         {
+            if (internetMonitorCoroutine != null) StopCoroutine(internetMonitorCoroutine);
             internetMonitorCoroutine = StartCoroutine(CheckInternetAndTimerContinuity());
             string selectedGame = PlayerPrefs.GetString("SelectedGame", "None");
             gameId = SELSAVIO.GameDataManager.GetGameId(selectedGame);
@@ -258,8 +261,9 @@ namespace Lucky16Cards
 
         /// <summary>
         /// Parses "mm:ss" from the server. Example: "00:42" gives 42 seconds. The countdown
-        /// restarts only when the value differs from currentTime, so an unchanged resync does not
-        /// cause a double tick. Malformed input leaves the running countdown untouched.
+        /// restarts only when the value differs from currentTime or no countdown is running, so an
+        /// unchanged resync does not cause a double tick. Malformed input leaves the running
+        /// countdown untouched.
         /// </summary>
         void ProcessTimeResponse(string json)
         {
@@ -277,8 +281,8 @@ namespace Lucky16Cards
                         // 65, which Update treats as a jump up, resetting the fill bar.
                         float totalSeconds = minutes * 60 + seconds;
 
-                        // Only restart countdown if time is different
-                        if (totalSeconds != currentTime)
+                        // Only restart countdown if time is different, or if it was stopped
+                        if (totalSeconds != currentTime || timerCoroutine == null)
                         {
                             currentTime = totalSeconds;
 
@@ -606,8 +610,8 @@ namespace Lucky16Cards
 
         /// <summary>
         /// Polls connectivity every second for the whole session. A missing NetworkConnectivity
-        /// instance counts as offline, which switches to the local timer. StartGame starts a new
-        /// copy on every call without stopping the old one.
+        /// instance counts as offline, which switches to the local timer. StartGame stops the old
+        /// copy before it starts a new one.
         /// </summary>
         private IEnumerator CheckInternetAndTimerContinuity()
         {
@@ -978,13 +982,12 @@ namespace Lucky16Cards
 
         /// <summary>
         /// Any request failure or an unparseable balance is reported as 0 to the callback, so 0
-        /// does not tell "empty balance" apart from "error". The request here is not disposed,
-        /// unlike in GetRequest.
+        /// does not tell "empty balance" apart from "error".
         /// </summary>
         public IEnumerator GetUserPointsBalance(string userId, System.Action<float> onBalanceReceived)
         {
             string url = $"{m_BaseUrl}{m_Balance}?id={userId}";
-            UnityWebRequest request = UnityWebRequest.Get(url);
+            using UnityWebRequest request = UnityWebRequest.Get(url);
             yield return request.SendWebRequest();
             if (request.result == UnityWebRequest.Result.Success)
             {
@@ -1031,7 +1034,7 @@ namespace Lucky16Cards
 
         public int GetWinningNumberValue()
         {
-            return winningNumber;
+            return m_WinNumber;
         }
 
         public int GetWinAmountValue()

@@ -99,11 +99,11 @@ namespace Lucky16Cards
 
         public void OnPointerDown(PointerEventData eventData)
         {
-            // Right click clears this spot and never starts hold detection. OnPointerUp ignores
-            // right buttons to match.
+            // Right click clears this spot, or a special spot's targets, and never starts hold
+            // detection. OnPointerUp ignores right buttons to match.
             if (eventData.button == PointerEventData.InputButton.Right)
             {
-                if (betAmount > 0 && BetButton.interactable)
+                if ((betAmount > 0 || isSpecialBet) && BetButton.interactable)
                 {
                     ClearThisBet();
                 }
@@ -514,7 +514,7 @@ namespace Lucky16Cards
             {
                 UIManager.Instance.StopCancelGlow();
             }
-            if (BetManager.Instance.GetTotalBetAmount() <= 1)
+            if (BetManager.Instance.GetTotalBetAmount() < 1)
             {
                 if (ApiHandler.Instance.isExeBuild)
                 {

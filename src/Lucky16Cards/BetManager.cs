@@ -18,8 +18,7 @@ namespace Lucky16Cards
         public float currentBetAmount = 0;
 
         /// <summary>
-        /// Holds at most one entry per spot, because AddBets merges entries. Rebet appends instead,
-        /// so it can create duplicates.
+        /// Holds at most one entry per spot, because AddBets merges entries, for Rebet too.
         /// </summary>
         public List<BetData> playerBets = new List<BetData>(); // List to store all player bets
 
@@ -193,15 +192,9 @@ namespace Lucky16Cards
 
             foreach (var bet in playerRebetsBets)
             {
-                // Replace current bets with previous bets
-                BetData newBet = new BetData
-                {
-                    bet = bet.bet,
-                    amount = bet.amount,
-                };
-                // Entries are appended without merging, so rebetting onto a spot that already
-                // holds chips leaves two entries for it.
-                playerBets.Add(newBet);
+                // Merged into the spot's entry, so rebetting onto a spot that already holds chips
+                // keeps one entry for it.
+                AddBets(bet.bet, bet.amount);
 
                 // Deduct coins and update chip UI
                 PlayerData.Instance.SubtractCoins(bet.amount);

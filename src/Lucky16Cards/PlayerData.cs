@@ -101,6 +101,11 @@ namespace Lucky16Cards
 
         private void SaveCoins()
         {
+            // A running count-up is stopped first, so that it cannot write its older target over
+            // this balance.
+            if (coinAnimationCoroutine != null)
+                StopCoroutine(coinAnimationCoroutine);
+
             PlayerPrefs.SetFloat(COIN_KEY, totalCoins);
             PlayerPrefs.Save();
             UpdateCoinUI();

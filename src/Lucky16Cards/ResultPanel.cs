@@ -47,6 +47,7 @@ namespace Lucky16Cards
 
         public string ResultDate = "2025-06-25";
         private Coroutine m_DayResultsCoroutine;
+        private UnityWebRequest m_DayResultsRequest;
         private string m_BaseUrl;
         private string m_DayResults = "/dayresults";
 
@@ -84,10 +85,12 @@ namespace Lucky16Cards
             string url = m_BaseUrl + m_DayResults + $"?adminId={adminId}&gameId={gameId}&date={date}";
 
             // Only one request runs at a time; a newer date stops the older coroutine so a late
-            // reply cannot overwrite the newer list.
+            // reply cannot overwrite the newer list, and disposes its request, which the stopped
+            // coroutine never reaches the end of.
             if (m_DayResultsCoroutine != null)
             {
                 StopCoroutine(m_DayResultsCoroutine);
+                m_DayResultsRequest?.Dispose();
             }
 
             // Rows are hidden rather than destroyed so PopulateResults can reuse them; new items
@@ -116,7 +119,7 @@ namespace Lucky16Cards
         private IEnumerator GetDayResultsRequest(string url)
         {
             Debug.Log("DayResults URL: " + url);
-            using (UnityWebRequest request = UnityWebRequest.Get(url))
+            using (UnityWebRequest request = m_DayResultsRequest = UnityWebRequest.Get(url))
             {
                 yield return request.SendWebRequest();
 

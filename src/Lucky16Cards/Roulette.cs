@@ -260,7 +260,7 @@ public class Roulette : MonoBehaviour
         }
         else
         {
-                    if (BetManager.Instance.GetTotalBetAmount() > 0)
+                    if (BetManager.Instance.GetTotalBetAmount() > 0 && !ApiHandler.Instance.isExeBuild)
                     {
                         SoundManager.Instance.PlayLooseSound();
                     }

@@ -32,7 +32,6 @@ public class SpineFunTargetControlle : MonoBehaviour
 
     public void PlayTargetAnimation()
     {
-        UIManager.Instance.isWinAnimCompleted = false;
         if (string.IsNullOrEmpty(targetAnimation))
         {
             Debug.LogWarning("Target animation name is empty. Cannot play animation.");
@@ -50,6 +49,7 @@ public class SpineFunTargetControlle : MonoBehaviour
             Debug.LogWarning("Target animation name is empty.");
             return;
         }
+        UIManager.Instance.isWinAnimCompleted = false;
         if (BetManager.Instance.GetTotalBetAmount() > 0)
         {
             showRebet = true;
@@ -77,10 +77,11 @@ public class SpineFunTargetControlle : MonoBehaviour
 
     private IEnumerator StopAnimationAt100Percent(TrackEntry trackEntry)
     {
-        while (trackEntry != null && !trackEntry.IsComplete)
+        while (trackEntry != null)
         {
             // Completion is taken at 99% of the animation's duration so the handler fires before
-            // the track reports IsComplete.
+            // the track reports IsComplete; a frame that carries the track past its end fires it
+            // too.
             if ((trackEntry.TrackTime / trackEntry.Animation.Duration) >= 0.99f)
             {
                     UIManager.Instance.FunTargetAnim.StopMiddleAnimation();
@@ -123,13 +124,10 @@ public class SpineFunTargetControlle : MonoBehaviour
             UIManager.Instance.ActiveReBet();
             showRebet = false;
         }
-        // A score of -1 returns early, so the timer, history, targetAnimation reset and
-        // isWinAnimCompleted are all left unchanged.
+        // A score of -1 is the null slot: no win, and the round ends as for any other loss.
         if (Score == -1)
         {
             Debug.Log("Stopped at a Null Slot (-1), No Win!");
-            
-            return;
         }
 
         if (ApiHandler.Instance.GetWinAmountValue() > 0)
@@ -140,7 +138,7 @@ public class SpineFunTargetControlle : MonoBehaviour
         }
         else
         {
-            if (BetManager.Instance.GetTotalBetAmount() > 0)
+            if (BetManager.Instance.GetTotalBetAmount() > 0 && !ApiHandler.Instance.isExeBuild)
             {
                 SoundManager.Instance.PlayLooseSound();
             }

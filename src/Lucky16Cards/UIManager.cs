@@ -235,9 +235,11 @@ namespace Lucky16Cards
                 closeHoldTimer += Time.deltaTime;
                 if (closeHoldTimer >= closeHoldDuration)
                 {
-                    // The timer is reset before closing so that one hold fires only once.
+                    // The button is made not interactable on closing, so that neither a longer
+                    // hold nor the click on release loads the main menu again.
                     closeHoldTimer = 0f;
                     OnCloseButtonClicked();
+                    m_CloseButton.interactable = false;
                 }
             }
             else
@@ -871,13 +873,15 @@ namespace Lucky16Cards
         public void ShowMaxBetReached()
         {
             m_BottomMessageBox.text = "Maximum Bet Limit is 5000.";
-            // The limit message is restored to the default prompt after 2 s. Another message set
-            // meanwhile is overwritten.
+            // The limit message is restored to the default prompt 2 s after the last hit. Another
+            // message set meanwhile is kept.
+            CancelInvoke(nameof(ResetMessage));
             Invoke(nameof(ResetMessage), 2f);
         }
 
         private void ResetMessage()
         {
+            if (m_BottomMessageBox.text != "Maximum Bet Limit is 5000.") return;
             if (ApiHandler.Instance.isExeBuild)
             {
                 m_BottomMessageBox.text = "YOUR MINIMUM BET IS=5";

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text.Json.Nodes;
 using Lucky16Cards;
+using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -149,6 +150,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void RightClickOnAGroupSpot_ClearsAndRefundsItsCards()
+        {
+            Enter(40);
+            string start = Text("m_Coins");
+
+            m_Game.Run("click Chip10");
+            m_Game.Run("click RankQ");
+            m_Game.Run("click CardKS");
+            m_Game.Run("rightclick RankQ");
+
+            Assert.Null(PlayerFixture.Find("CardQS/chipBackground"));
+            Assert.Null(PlayerFixture.Find("CardQH/chipBackground"));
+            Assert.Equal("10", Text("CardKS/totalBetPlaced"));
+            Assert.Equal("10", Text("m_TotalBetPlaced"));
+            Assert.Equal((double.Parse(start) - 10).ToString("F2"), Text("m_Coins"));
+            m_Game.Run("click m_ClearButton");
+            Assert.Equal(start, Text("m_Coins"));
+        }
+
+        [Fact]
         public void DoubleAndConfirm_SendTheCardsOfGroupSpotsAndReentryRestoresThem()
         {
             Enter(40);
@@ -204,6 +225,24 @@ namespace Program.Tests
             m_Game.Run("click m_RebetButton");
             Assert.Equal("5", Text("CardJD/totalBetPlaced"));
             Assert.Equal("80", Text("m_TotalBetPlaced"));
+        }
+
+        [Fact]
+        public void Take_ARebetDuringTheCountUpLeavesTheCoinsLessTheRebet()
+        {
+            Enter(14);
+            BetOnAllCards();
+            Assert.True(m_Game.WaitFor(() => Interactable("m_TakeButton"), 25), "no win to take");
+
+            m_Game.Run("key Space");
+            // The count-up to the taken balance is running.
+            Assert.True(m_Game.WaitFor(() => PlayerData.Instance.GetTotalCoins() == (float)Balance && Text("m_Coins") != Balance.ToString("F2")));
+            m_Game.Run("click m_RebetButton");
+            Assert.Equal("80", Text("m_TotalBetPlaced"));
+            m_Game.Wait(1.5f);
+
+            Assert.Equal((Balance - 80).ToString("F2"), Text("m_Coins"));
+            m_Game.Run("click m_ClearButton");
         }
 
         [Fact]
@@ -288,6 +327,50 @@ namespace Program.Tests
             m_Game.Run("click ResultViewButton");
             Assert.True(m_Game.WaitFor(() => Text("resultPrefab(Clone)/timeText")?.StartsWith(DateTime.Now.AddDays(-1).ToString("dd/MM/yyyy")) == true));
             Assert.Equal(30, PlayerFixture.Find("resultParent").GetComponentsInChildren<ResultItem>().Length);
+        }
+
+        /// <summary>The Spine target spin of this folder, which no scene holds, added to the game's scene.</summary>
+        SpineFunTargetControlle NewTargetSpin(string target)
+        {
+            var spin = new GameObject("TargetSpin").AddComponent<SpineFunTargetControlle>();
+            spin.spineAnimation = new GameObject("TargetSpine").AddComponent<SkeletonGraphic>();
+            m_Game.Wait(0.1f);
+            spin.targetAnimation = target;
+            return spin;
+        }
+
+        [Fact]
+        public void TargetSpin_TheNullSlotEndsTheRoundAsALoss()
+        {
+            Enter(40);
+            var spin = NewTargetSpin("-1");
+
+            spin.PlayTargetAnimation();
+            Assert.False(Interactable("CardKS"));
+
+            Assert.True(m_Game.WaitFor(() => UIManager.Instance.isWinAnimCompleted, 6), "the spin never ended");
+            Assert.Equal("", spin.targetAnimation);
+            Assert.True(Interactable("CardKS") && Interactable("m_BetButton"));
+            Assert.Equal("Game Over", Text("m_BottomMessageBox"));
+        }
+
+        [Fact]
+        public void TargetSpin_AFrameHitchPastTheEndStillEndsTheSpin()
+        {
+            Enter(40);
+            var spin = NewTargetSpin("5");
+
+            spin.PlayTargetAnimation();
+            var track = spin.spineAnimation.AnimationState.GetCurrent(0);
+            Assert.True(m_Game.WaitFor(() => track.TrackTime >= 0.95f * track.Animation.Duration, 6));
+            // A frame hitch: the next frame carries the track from 95% past its end.
+            System.Threading.Thread.Sleep(250);
+            m_Game.Wait(0.3f);
+
+            Assert.True(track.IsComplete);
+            Assert.True(UIManager.Instance.isWinAnimCompleted, "the spin never ended");
+            Assert.Equal("", spin.targetAnimation);
+            Assert.True(Interactable("CardKS"));
         }
 
         [Fact]
