@@ -165,6 +165,7 @@ namespace FunAB
                 if (timerCoroutine != null)
                 {
                     StopCoroutine(timerCoroutine);
+                    timerCoroutine = null;
                 }
 
                 UIManager.Instance.OnCloseButtonClicked();
@@ -180,6 +181,7 @@ namespace FunAB
                 if (timerCoroutine != null)
                 {
                     StopCoroutine(timerCoroutine);
+                    timerCoroutine = null;
                 }
 
                 UIManager.Instance.OnCloseButtonClicked();
@@ -197,6 +199,7 @@ namespace FunAB
 
         public void StartGame()
         {
+            if (internetMonitorCoroutine != null) StopCoroutine(internetMonitorCoroutine);
             internetMonitorCoroutine = StartCoroutine(CheckInternetAndTimerContinuity());
 
             string selectedGame = PlayerPrefs.GetString("SelectedGame", "None");
@@ -234,8 +237,8 @@ namespace FunAB
                     {
                         float serverTime = (minutes * 60) + seconds;
 
-                        // Restart timer only if there's a meaningful change
-                        if (serverTime != currentTime)
+                        // Restart timer if there's a meaningful change or no countdown is running
+                        if (serverTime != currentTime || timerCoroutine == null)
                         {
                             currentTime = serverTime;
 
@@ -645,7 +648,7 @@ namespace FunAB
                 {
                     hasSetLatestHistoryReward = true;
                     // Set Latest History Reward (should be set once)
-                    string historylatestData = $"{drawResp.data[4].color}_{drawResp.data[4].drawno}";
+                    string historylatestData = $"{drawResp.data[drawResp.data.Length - 1].color}_{drawResp.data[drawResp.data.Length - 1].drawno}";
                     latestHistoryReward = historylatestData;
 
                     UIManager.Instance.cardShuffle.SetInitialCard(historylatestData);
@@ -809,7 +812,7 @@ namespace FunAB
         public IEnumerator GetUserPointsBalance(string userId, Action<float> onBalanceReceived)
         {
             string url = m_BaseUrl + m_Balance + "?id=" + userId;
-            UnityWebRequest request = UnityWebRequest.Get(url);
+            using UnityWebRequest request = UnityWebRequest.Get(url);
             yield return request.SendWebRequest();
             if (request.result == UnityWebRequest.Result.Success)
             {

@@ -230,8 +230,8 @@ namespace FunAB
             {
                 // Add the newly selected chip as-is without merging if it doesn't match the exact chip values
                 ChipsGrand newChip = Instantiate(UIManager.Instance.chipsPrefab, chipsParrent);
-                // The unmerged chip gets no sprite here and keeps whatever the prefab has.
                 newChip.chipsValueText.text = BetManager.Instance.currentBetAmount.ToString(); // Set bet value for the new chip
+                newChip.GetComponent<Image>().sprite = BetManager.Instance.GetChipSprite(BetManager.Instance.currentBetAmount); // Assign the chip sprite
             }
 
             ChipBetAmount.text = newTotalBet.ToString(); // Set the bet value text
@@ -282,8 +282,12 @@ namespace FunAB
                 {
                     highLight.SetActive(false);
                 }
-                UIManager.Instance.m_ClearButton.gameObject.SetActive(false);
-                UIManager.Instance.CancelSpecificBet.gameObject.SetActive(false);
+                // Hidden only once no other spot still holds a stake
+                if (!BetManager.Instance.playerBets.Exists(b => b.bet.betAmount > 0))
+                {
+                    UIManager.Instance.m_ClearButton.gameObject.SetActive(false);
+                    UIManager.Instance.CancelSpecificBet.gameObject.SetActive(false);
+                }
             }
             else 
                 RebuildChipsFromAmount(this.betAmount); // Update chips based on the new bet amount

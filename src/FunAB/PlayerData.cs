@@ -113,6 +113,8 @@ namespace FunAB
 
         private void UpdateCoinUI()
         {
+            // A running count-up would overwrite this value with its stale target
+            if (coinAnimationCoroutine != null) StopCoroutine(coinAnimationCoroutine);
             if (m_Coins != null)
             {
                 m_Coins.text = totalCoins.ToString("F2");

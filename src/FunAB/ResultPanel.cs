@@ -28,6 +28,7 @@ namespace FunAB
 
         private string m_DayResults = "/dayresults";
         private Coroutine m_DayResultsCoroutine;
+        private UnityWebRequest m_DayResultsRequest;
         private string m_BaseUrl;
 
         private void Awake()
@@ -73,6 +74,7 @@ namespace FunAB
             if (m_DayResultsCoroutine != null)
             {
                 StopCoroutine(m_DayResultsCoroutine);
+                m_DayResultsRequest?.Dispose();
             }
 
             ClearResults();
@@ -103,7 +105,7 @@ namespace FunAB
         {
             Debug.Log("DayResults URL: " + url);
 
-            using (UnityWebRequest request = UnityWebRequest.Get(url))
+            using (UnityWebRequest request = m_DayResultsRequest = UnityWebRequest.Get(url))
             {
                 yield return request.SendWebRequest();
 

@@ -42,13 +42,13 @@ namespace FunAB
             // Ensure only one instance of the SoundManager exists
             if (Instance == null)
             {
-                // A later duplicate is destroyed, but its Awake still calls PlayMusic below.
                 Instance = this;
                 DontDestroyOnLoad(gameObject);
             }
             else
             {
                 Destroy(gameObject);
+                return;
             }
 
             //Play Background Music
@@ -122,10 +122,8 @@ namespace FunAB
 
         public void PlayTimerSound()
         {
-            // The volume setting stays on the effects source and applies to every later sound
-            // until PlayCardDealSound sets it back to 1.
-            soundSource.volume = 0.6f;
-            PlaySound(m_TimerSound);
+            // Scales only this clip, so later sounds keep the source's volume.
+            soundSource.PlayOneShot(m_TimerSound, 0.6f);
         }
 
         public void PlayWelcomeSound()

@@ -415,18 +415,18 @@ namespace FunAB
         }
 
         /// <summary>
-        /// The message is checked before the cancel, so it reflects the total from before this bet
+        /// The message is checked after the cancel, so it reflects the total left once this bet
         /// is removed.
         /// </summary>
         public void CancelSpecificBetClicked()
         {
+            BetManager.Instance.CancelSpecificBet();
+
             if (BetManager.Instance.GetTotalBetAmount() < 5)
             {
                 m_BottomMessageBox.text = "Please Bet to Start Game . Minimum Bet -5";
                 GlowBetOk(false);
             }
-
-            BetManager.Instance.CancelSpecificBet();
         }
 
         public void SetTotalBetPlacedValue()
