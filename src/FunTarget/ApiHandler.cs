@@ -124,6 +124,7 @@ namespace FunTarget
                 if (timerCoroutine != null)
                 {
                     StopCoroutine(timerCoroutine);
+                    timerCoroutine = null;
                 }
                 UIManager.Instance.OnCloseButtonClicked();
                 StartGame();
@@ -138,6 +139,7 @@ namespace FunTarget
                 if (timerCoroutine != null)
                 {
                     StopCoroutine(timerCoroutine);
+                    timerCoroutine = null;
                 }
                 UIManager.Instance.OnCloseButtonClicked();
                 StartGame();
@@ -150,6 +152,7 @@ namespace FunTarget
 
         public void StartGame()
         {
+            if (internetMonitorCoroutine != null) StopCoroutine(internetMonitorCoroutine);
             internetMonitorCoroutine = StartCoroutine(CheckInternetAndTimerContinuity());
 
             string selectedGame = PlayerPrefs.GetString("SelectedGame", "None");
@@ -246,8 +249,8 @@ namespace FunTarget
                     {
                         float totalSeconds = minutes * 60 + seconds;
 
-                        // Restart timer if totalSeconds changed
-                        if (totalSeconds != currentTime)
+                        // Restart timer if totalSeconds changed, or if no countdown is running
+                        if (totalSeconds != currentTime || timerCoroutine == null)
                         {
                             currentTime = totalSeconds;
 
@@ -610,8 +613,8 @@ namespace FunTarget
                     hasSetLatestHistoryReward = true; // Mark as processed
                 }
 
-                latestHistoryData = response.data[9].drawno;
-                PlayerPrefs.SetInt(LATEST_HISTORY_KEY, response.data[9].drawno);
+                latestHistoryData = response.data[response.data.Length - 1].drawno;
+                PlayerPrefs.SetInt(LATEST_HISTORY_KEY, latestHistoryData);
                 PlayerPrefs.Save();
             }
             else

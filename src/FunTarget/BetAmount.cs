@@ -106,7 +106,8 @@ namespace FunTarget
             if(ApiHandler.Instance.isExeBuild) 
             {
                 isHoldUsed = false;
-                SoundManager.Instance.PlayBetSound();
+                // A short press sounds in HandleSingleClick; here only the end of a hold does.
+                if (isHoldTriggered && BetButton.interactable) SoundManager.Instance.PlayBetSound();
             }
 
             if (holdCoroutine != null)
@@ -141,7 +142,8 @@ namespace FunTarget
             if(ApiHandler.Instance.isExeBuild) 
             {
                 isHoldUsed = false;
-                SoundManager.Instance.PlayBetSound();
+                // A short press sounds in HandleSingleClick; here only the end of a hold does.
+                if (isHoldTriggered && BetButton.interactable) SoundManager.Instance.PlayBetSound();
             }
 
             if (holdCoroutine != null)

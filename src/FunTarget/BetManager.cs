@@ -210,9 +210,8 @@ namespace FunTarget
             // Restore the previous bet values safely
             foreach (var bet in playerRebetsBets)
             {
-                // Create a new reference instead of modifying the existing one
-                var newBet = new BetData { bet = bet.bet, amount = bet.amount };
-                playerBets.Add(newBet);
+                // Merged into the spot's entry, if it has one, so each spot keeps a single entry
+                AddBets(bet.bet, bet.amount);
 
                 PlayerData.Instance.SubtractCoins(bet.amount);
                 bet.bet.betAmount += bet.amount;

@@ -113,6 +113,9 @@ namespace FunTarget
 
         private void UpdateCoinUI()
         {
+            // A running count-up is stopped, so it cannot later write its older target.
+            if (coinAnimationCoroutine != null)
+                StopCoroutine(coinAnimationCoroutine);
             if (m_Coins != null)
             {
                 m_Coins.text = totalCoins.ToString("F2");

@@ -28,6 +28,7 @@ namespace FunTarget
         [SerializeField] GameObject loadingObject;
 
         private Coroutine m_DayResultsCoroutine;
+        private UnityWebRequest m_DayResultsRequest;
 
         private ApiConfig apiConfig;
         private string m_BaseUrl;
@@ -74,7 +75,10 @@ namespace FunTarget
             // Only one request runs at a time; a new date cancels the older request, so a late
             // reply cannot overwrite the list.
             if (m_DayResultsCoroutine != null)
+            {
                 StopCoroutine(m_DayResultsCoroutine);
+                m_DayResultsRequest?.Dispose();
+            }
             ClearResults();
             SetLoading(true);
             m_DayResultsCoroutine = StartCoroutine(GetDayResultsRequest(url));
@@ -102,6 +106,7 @@ namespace FunTarget
 
             using (UnityWebRequest request = UnityWebRequest.Get(url))
             {
+                m_DayResultsRequest = request;
                 yield return request.SendWebRequest();
 
                 if (request.result == UnityWebRequest.Result.Success)

@@ -98,11 +98,13 @@ namespace FunTarget
             print("Target Reward After Spin: " + TargetReward);
             int rewardIndex = GetIndexForReward(TargetReward);
 
-            // An unknown number stops the wheel where it is, with no reward and no reset of the
-            // UI.
+            // An unknown number stops the wheel where it is, with its sound and middle animation,
+            // but with no reward and no reset of the UI.
             if (rewardIndex == -1)
             {
                 Debug.LogError($"Invalid Reward Value: {TargetReward}");
+                SoundManager.Instance.StopWheelRotateSound();
+                UIManager.Instance.FunTargetAnim.StopMiddleAnimation();
                 isSpinning = false;
                 rbody.angularVelocity = 0;
                 rbody.simulated = false;

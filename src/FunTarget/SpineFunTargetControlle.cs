@@ -80,10 +80,10 @@ namespace FunTarget
 
         private IEnumerator StopAnimationAt100Percent(Spine.TrackEntry trackEntry)
         {
-            while (trackEntry != null && !trackEntry.IsComplete)
+            while (trackEntry != null)
             {
                 // Finishing at 99% starts the result handling as the motion stops, not a frame
-                // later on IsComplete.
+                // later on IsComplete; a frame that jumps past the end finishes here too.
                 float normalizedTime = trackEntry.TrackTime / trackEntry.Animation.Duration;
                 if (normalizedTime >= 0.99f)  // Reached 100%
                 {
@@ -158,11 +158,11 @@ namespace FunTarget
             {
 
                 if (BetManager.Instance.GetTotalBetAmount() > 0) SoundManager.Instance.PlayLooseSound();
-                // In the exe build a loss plays the lose sound too, even with no bet, and shows
-                // "Game Over".
+                // In the exe build a loss plays the lose sound even with no bet (once, as a bet
+                // already played it above), and shows "Game Over".
                 if (ApiHandler.Instance.isExeBuild)
                 {
-                    SoundManager.Instance.PlayLooseSound();
+                    if (BetManager.Instance.GetTotalBetAmount() <= 0) SoundManager.Instance.PlayLooseSound();
                     UIManager.Instance.m_BottomMessageBox.text = "Game Over";
                 }
                 else

@@ -193,6 +193,37 @@ namespace Program.Tests
             m_Game.Run("click m_ClearButton");
         }
 
+        [Fact]
+        public void Spin_AFrameHitchCarryingTheTrackPastItsEndStillSettlesTheRound()
+        {
+            Enter(40);
+            var spin = UIManager.Instance.roulette;
+            spin.targetAnimation = "3";
+            spin.PlayTargetAnimation();
+            var entry = spin.spineAnimation.AnimationState.GetCurrent(0);
+            Assert.True(m_Game.WaitFor(() => entry.TrackTime >= entry.Animation.Duration - 0.2f, 8));
+            System.Threading.Thread.Sleep(300);
+            m_Game.Wait(0.5f);
+            Assert.True(entry.IsComplete);
+            Assert.NotEqual("FOR AMUSEMENT ONLY NO CASH VALUE.", Text("m_BottomMessageBox"));
+            Assert.Equal("", spin.targetAnimation);
+        }
+
+        [Fact]
+        public void Rebet_OnASpotThatHoldsAStakeMergesIntoIt()
+        {
+            Enter(40);
+            Bet(10, "Bet3");
+            var spot = PlayerFixture.Find("Board/Bet3").GetComponent<BetAmount>();
+            BetManager.Instance.playerRebetsBets.Clear();
+            BetManager.Instance.playerRebetsBets.Add(new BetData { bet = spot, amount = 10 });
+            BetManager.Instance.Rebet();
+            Assert.Equal("20", Text("Bet3/totalBetPlaced"));
+            Assert.Equal(20f, Assert.Single(BetManager.Instance.playerBets).amount);
+            m_Game.Run("click m_ClearButton");
+            Assert.Equal(Balance().ToString("F2"), Text("m_Coins"));
+        }
+
         static string SpineFunTargetControlleAnim() =>
             UIManager.Instance.roulette.spineAnimation.AnimationState.GetCurrent(0).Animation.Name;
 
@@ -212,6 +243,26 @@ namespace Program.Tests
             Assert.True(m_Game.WaitFor(() => Text("m_Coins") == (before + win).ToString("F2"), 5));
             Assert.Equal(before + win, Balance());
             Assert.True(m_Game.WaitFor(() => Text("m_TotalWinAmount") == "0", 3));
+        }
+
+        [Fact]
+        public void Take_ABetPlacedWhileTheBalanceCountsUpLeavesTheCoinsLeft()
+        {
+            ShiftTo(5);
+            var draws = Enumerable.Range(0, 10).Select(n => new { drawno = n, drawqty = 10, drawtotal = 10 }).ToArray();
+            Assert.True((bool)Post("createbet", new { userId = "1001", adminId = "adm-0001", gameId = "g-funtarget", totalBet = "100", draws })["success"]);
+            Assert.True(m_Game.WaitFor(() => Clock.SecondsLeft > 30, 8));
+            Enter(40, takeWins: false);
+            Assert.True(m_Game.WaitFor(() => PlayerFixture.Find("m_TakeButton").GetComponent<Button>().interactable));
+            double before = Balance();
+            m_Game.Run("key Space");
+            Assert.True(m_Game.WaitFor(() => double.Parse(Text("m_Coins"), CultureInfo.InvariantCulture) > before, 3), "no count-up");
+            m_Game.Run("click Board/Bet3");
+            float staked = BetManager.Instance.GetTotalBetAmount();
+            Assert.True(staked > 0);
+            m_Game.Wait(2f);
+            Assert.Equal((Balance() - staked).ToString("F2"), Text("m_Coins"));
+            m_Game.Run("click m_ClearButton");
         }
 
         [Fact]
