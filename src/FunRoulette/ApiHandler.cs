@@ -129,7 +129,10 @@ namespace FunRoulette
                 // On resume the running countdown is stopped and the game restarted, so time is
                 // resynced from the server instead of continuing from the paused value.
                 if (timerCoroutine != null)
+                {
                     StopCoroutine(timerCoroutine);
+                    timerCoroutine = null;
+                }
                 UIManager.Instance.OnCloseButtonClicked();
                 StartGame();
             }
@@ -143,7 +146,10 @@ namespace FunRoulette
                 // Focus gain restarts the game the same way as resume. Both events can fire
                 // together and call StartGame twice.
                 if (timerCoroutine != null)
+                {
                     StopCoroutine(timerCoroutine);
+                    timerCoroutine = null;
+                }
                 UIManager.Instance.OnCloseButtonClicked();
                 StartGame();
             }
@@ -156,11 +162,12 @@ namespace FunRoulette
         Coroutine internetMonitorCoroutine;
 
         /// <summary>
-        /// Each call starts another continuity monitor without stopping the one before. All
-        /// requests run at once, so their responses can arrive in any order.
+        /// Each call replaces the continuity monitor, stopping the one before. All requests run at
+        /// once, so their responses can arrive in any order.
         /// </summary>
         public void StartGame()
         {
+            if (internetMonitorCoroutine != null) StopCoroutine(internetMonitorCoroutine);
             internetMonitorCoroutine = StartCoroutine(CheckInternetAndTimerContinuity());
             string selectedGame = PlayerPrefs.GetString("SelectedGame", "None");
             // gameId must be set before the requests below because each one reads the field when
@@ -249,10 +256,10 @@ namespace FunRoulette
                         // "01:05" gives 1 * 60 + 5 = 65 seconds. Seconds are not range-checked, so
                         // "00:75" gives 75.
                         float totalSecondsFromServer = (minutes * 60) + seconds;
-                        // The countdown is restarted only when the server value differs, so a
-                        // repeated sync with the same value does not reset the one-second tick
-                        // phase.
-                        if (totalSecondsFromServer != currentTime)
+                        // The countdown is restarted only when the server value differs or none
+                        // is running, so a repeated sync with the same value does not reset the
+                        // one-second tick phase.
+                        if (totalSecondsFromServer != currentTime || timerCoroutine == null)
                         {
                             currentTime = (float)totalSecondsFromServer;
                             if (timerCoroutine != null)
@@ -653,9 +660,9 @@ namespace FunRoulette
                 {
                     hasSetLatestHistoryReward = true;
 
-                    // The fifth history entry seeds latestHistoryReward; "00" is stored as 37, the
-                    // same index the bet buttons use for double zero.
-                    string drawno = response.data[4].drawno;
+                    // The latest (last) history entry seeds latestHistoryReward; "00" is stored as
+                    // 37, the same index the bet buttons use for double zero.
+                    string drawno = response.data[response.data.Length - 1].drawno;
                     latestHistoryReward = drawno == "00" ? 37 : int.Parse(drawno);
                 }
                 int lastIndex = response.data.Length - 1;

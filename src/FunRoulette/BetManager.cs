@@ -245,15 +245,9 @@ namespace FunRoulette{
             }
             foreach (BetData store in playerRebetsBets)
             {
-                BetData newBet = new BetData
-                {
-                    bet = store.bet,
-                    amount = store.amount,
-                    betValues = new List<float>(store.betValues)
-                };
-                // Adds a new entry even when the spot already has one, so that spot can hold two
-                // BetData entries; totals still add up across them.
-                playerBets.Add(newBet);
+                // Merged into the spot's entry when it already has one, so each spot keeps a
+                // single BetData.
+                UpdateBetAmount(store.bet, store.amount);
 
                 //subtract coins
                 PlayerData.Instance.SubtractCoins(store.amount);

@@ -47,6 +47,7 @@ namespace FunRoulette
         [SerializeField] private GameObject loadingObject;
         private ApiConfig apiConfig;
         private Coroutine m_DayResultsCoroutine;
+        private UnityWebRequest m_DayResultsRequest;
 
         private string m_DayResults = "/dayresults";
         private string m_BaseUrl;
@@ -83,9 +84,12 @@ namespace FunRoulette
             string adminId = PlayerPrefs.GetString("AdminId");
             string url = m_BaseUrl + m_DayResults + $"?adminId={adminId}&gameId={gameId}&date={date}";
             // A request still running is stopped so a slower older reply cannot fill the list
-            // after a newer one.
+            // after a newer one, and disposed, since its stopped coroutine never leaves its using.
             if (m_DayResultsCoroutine != null)
+            {
                 StopCoroutine(m_DayResultsCoroutine);
+                m_DayResultsRequest.Dispose();
+            }
 
             // Old rows are hidden at once so the spinner is not shown over stale results.
             ClearResults();
@@ -110,7 +114,7 @@ namespace FunRoulette
         private IEnumerator GetDayResultsRequest(string url)
         {
             Debug.Log("DayResults URL: " + url);
-            using (UnityWebRequest request = UnityWebRequest.Get(url))
+            using (UnityWebRequest request = m_DayResultsRequest = UnityWebRequest.Get(url))
             {
 
                 yield return request.SendWebRequest();

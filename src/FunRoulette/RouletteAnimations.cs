@@ -92,17 +92,17 @@ namespace FunRoulette
 
         void OnZoomButtonClicked()
         {
+            // If zooming out and the table was scaled, restore it while zoom is still on, since
+            // the restore does nothing with zoom off.
+            if (UIManager.Instance.isZoomedOn && UIManager.Instance.isTableScaled)
+            {
+                RestoreRouletteScaleAnimation();
+            }
             // Flipping the zoom setting also shows or hides the table-scale button.
             UIManager.Instance.isZoomedOn = !UIManager.Instance.isZoomedOn;
             // Update the button text to reflect the new state
             ZoomButtonText.text = UIManager.Instance.isZoomedOn ? "Wheel Zoom: ON" : "Wheel Zoom: OFF";
             ToggleTableScaleImage();
-
-            // If zooming out and the table was scaled, restore it
-            if (!UIManager.Instance.isZoomedOn && UIManager.Instance.isTableScaled)
-            {
-                RestoreTableScaleAnimation();
-            }
         }
         void SaveOriginalPosition(GameObject obj)
         {
@@ -116,7 +116,7 @@ namespace FunRoulette
             if (UIManager.Instance.isZoomedOn && !UIManager.Instance.isRouletteScaled)
             {
                 // isTableScaled is set here too, so the ScaleTable button's next press restores
-                // the table.
+                // the wheel and the table.
                 UIManager.Instance.isTableScaled = true;
 
                 // Wheel goes to 1.3 times its start size and 50 local units down;
@@ -170,11 +170,11 @@ namespace FunRoulette
 
             if (UIManager.Instance.isZoomedOn)
             {
-                // Calls RestoreTableScaleAnimation, which leaves the wheel's scale and
-                // isRouletteScaled as they are.
+                // Undoes RouletteScaleAnimation whole: wheel, table and both flags, so the next
+                // press scales again.
                 if (UIManager.Instance.isTableScaled)
                 {
-                    RestoreTableScaleAnimation();
+                    RestoreRouletteScaleAnimation();
                 }
                 else
                 {

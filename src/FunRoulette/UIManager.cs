@@ -463,8 +463,8 @@ namespace FunRoulette
             }
         }
         /// <summary>
-        /// The sequence is endless and never stored or killed, and it runs only when TitleSprites
-        /// is not empty, since the modulo needs a non-zero length.
+        /// The sequence is endless and linked to this object, so leaving the scene kills it, and
+        /// it runs only when TitleSprites is not empty, since the modulo needs a non-zero length.
         /// </summary>
         private void LoopTilteSpriteChange()
         {
@@ -477,7 +477,8 @@ namespace FunRoulette
               // Cycle through the trail images
               currentIndex = (currentIndex + 1) % TitleSprites.Length;
           })
-          .SetLoops(-1); // Infinite loop for continuous animation
+          .SetLoops(-1) // Infinite loop for continuous animation
+          .SetLink(gameObject);
         }
 
         /// <summary>

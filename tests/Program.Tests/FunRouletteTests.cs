@@ -260,6 +260,43 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ScaleTable_TogglesWheelAndTableAgainAndAgain_AndZoomOffRestoresThem()
+        {
+            Enter(45);
+            var table = PlayerFixture.Find("UIManager/Table").transform;
+            var wheel = PlayerFixture.Find("RouletteAnimations/RoulletetargetObject").transform;
+            Vector3 tableScale = table.localScale, wheelScale = wheel.localScale;
+            void Press(string button, bool scaled)
+            {
+                m_Game.Run("click " + button);
+                m_Game.Wait(1.1f);
+                Assert.True(Vector3.Distance(scaled ? Vector3.one * 1.07f : tableScale, table.localScale) < 0.001f, button + ": table " + table.localScale);
+                Assert.True(Vector3.Distance(scaled ? wheelScale * 1.3f : wheelScale, wheel.localScale) < 0.001f, button + ": wheel " + wheel.localScale);
+            }
+
+            Press("ScaleTable", true);
+            Press("ZoomButton", false);
+            Assert.Equal("Wheel Zoom: OFF", Text("ZoomButtonText"));
+            Press("ZoomButton", false);
+            Press("ScaleTable", true);
+            Press("ScaleTable", false);
+            Press("ScaleTable", true);
+        }
+
+        [Fact]
+        public void BalanceCountUp_EndsOnTheCoinsLeftAfterAChipPlacedMeanwhile()
+        {
+            Enter(45);
+            lock (m_Game.Store) Player1.balance = 8000;
+            PlayerData.Instance.SetPlayerBalance(true);     // as the reply to Take does
+            Assert.True(m_Game.WaitFor(() => Text("m_Coins") != "5000.00" && Text("m_Coins") != "8000.00", 2), "no count-up");
+            m_Game.Run("click Chip_10");
+            m_Game.Run("click MBet_1");
+            m_Game.Wait(2.5f);
+            Assert.Equal("7990.00", Text("m_Coins"));
+        }
+
+        [Fact]
         public void WinGlow_LightsTheStraightOfTheDrawIncludingTheZeros()
         {
             Enter(45);
