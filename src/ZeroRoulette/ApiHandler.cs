@@ -202,7 +202,10 @@ namespace ZeroRoulette
                 Debug.Log("App resumed. Re-fetching timer...");
 
                 if (timerCoroutine != null)
+                {
                     StopCoroutine(timerCoroutine); // ✅ Stop local countdown safely
+                    timerCoroutine = null;
+                }
 
                 UIManager.Instance.OnCloseButtonClicked();
 
@@ -223,7 +226,10 @@ namespace ZeroRoulette
 
 
                 if (timerCoroutine != null)
+                {
                     StopCoroutine(timerCoroutine); // ✅ Stop local countdown safely
+                    timerCoroutine = null;
+                }
 
 
                 UIManager.Instance.OnCloseButtonClicked();
@@ -243,13 +249,14 @@ namespace ZeroRoulette
 
 
         /// <summary>
-        /// Each call starts another internet monitor coroutine without stopping the one before. The
-        /// gameId must be set before the requests below, because each of them reads it.
+        /// Each call replaces the internet monitor coroutine, stopping the one before. The gameId
+        /// must be set before the requests below, because each of them reads it.
         /// </summary>
         public void StartGame()
         {
 
 
+            if (internetMonitorCoroutine != null) StopCoroutine(internetMonitorCoroutine);
             internetMonitorCoroutine = StartCoroutine(CheckInternetAndTimerContinuity());
 
 
@@ -407,8 +414,8 @@ namespace ZeroRoulette
                         // parts is rejected, and the current countdown keeps running.
                         float serverTotalSeconds = (minutes * 60) + seconds;
 
-                        // Check if timer is different from current time
-                        if (serverTotalSeconds != currentTime)
+                        // Check if timer is different from current time, or no countdown runs
+                        if (serverTotalSeconds != currentTime || timerCoroutine == null)
                         {
                             currentTime = serverTotalSeconds;
 
@@ -904,11 +911,10 @@ namespace ZeroRoulette
                     {
                         hasSetLatestHistoryReward = true;
 
-                        // This reads the tenth entry, so the history must hold at least ten items.
-                        // A shorter list throws here, the wheel start is not set, and
-                        // latestHistoryData below is not saved. The start is applied once, and
-                        // only when no earlier bet is restoring the wheel instead.
-                        String waitResultNumber = data.data[9].drawno;
+                        // This reads the latest (last) entry, whatever the length of the list. The
+                        // start is applied once, and only when no earlier bet is restoring the
+                        // wheel instead.
+                        String waitResultNumber = data.data[data.data.Length - 1].drawno;
 
                         latestHistoryReward = (waitResultNumber == "00") ? 37 : int.Parse(waitResultNumber);
                         UIManager.Instance.spineRoulleteController.SetInitialAnim(latestHistoryReward);
@@ -1534,6 +1540,7 @@ namespace ZeroRoulette
                                 // one number: "00" becomes 37 and every other value is parsed as
                                 // an integer.
                                 latestHistoryReward = (winningCheckNumber == "00") ? 37 : int.Parse(winningCheckNumber);
+                                UIManager.Instance.spineRoulleteController.SetInitialAnim(latestHistoryReward);
 
 
                             }

@@ -157,6 +157,9 @@ namespace ZeroRoulette
             // one chip. For example, 5 numbers at chip 10 cost 50.
             int count = IsNeighbourBet && BetValues.Count > 0 ? BetValues.Count : 1;
             float totalBetCost = BetManager.Instance.currentBetAmount * count;
+            // Neighbour and special spots hold no stake of their own, so the limit is checked on
+            // the spots their chips go to; a target listed twice takes two chips.
+            var targets = useSpecialNeighbour ? BetAmountTargets : IsNeighbourBet ? BetValues.Select(v => FindSingleNumberButton(Mathf.Approximately(v, 37f) ? "37" : ((int)v).ToString())).ToList() : new List<BetAmount>();
 
             if (PlayerData.Instance.GetTotalCoins() < totalBetCost)
             {
@@ -164,7 +167,7 @@ namespace ZeroRoulette
                 UIManager.Instance.ShowNotEnoughCoins();
                 return;
             }
-            else if (betAmount + BetManager.Instance.currentBetAmount>5000)
+            else if (betAmount + BetManager.Instance.currentBetAmount>5000 || targets.Any(target => target != null && target.betAmount + BetManager.Instance.currentBetAmount * targets.Count(t => t == target) > 5000))
             {
                 Debug.Log("Bet limit exceeded! Maximum per bet: 5000.");
                 UIManager.Instance.ShowMaxBetReached();

@@ -274,15 +274,9 @@ namespace ZeroRoulette
 
             foreach (var previousBetData in playerRebetsBets)
             {
-                // New copies are added, so playerRebetsBets stays unchanged and can be replayed
-                // again.
-                BetData newBetData = new BetData
-                {
-                    bet = previousBetData.bet,
-                    amount = previousBetData.amount,
-                    betValues = new List<float>(previousBetData.betValues)
-                };
-                playerBets.Add(newBetData);
+                // Merged into the spot's entry when it already has one, so each spot keeps a
+                // single BetData; playerRebetsBets stays unchanged and can be replayed again.
+                UpdateBetAmount(previousBetData.bet, previousBetData.amount);
                 // Coins are taken per bet, not as a single total.
                 PlayerData.Instance.SubtractCoins(previousBetData.amount);
 

@@ -103,6 +103,10 @@ namespace ZeroRoulette
         }
         void UpdateCoinUI()
         {
+            // A running count-up is stopped first, or it would end on its older target after this
+            // write.
+            if (coinAnimationCoroutine != null)
+                StopCoroutine(coinAnimationCoroutine);
             if (m_Coins != null)
             {
                 m_Coins.text = totalCoins.ToString("F2");  // Show 2 decimal places

@@ -129,6 +129,36 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void NeighbourAndSpecialSpots_KeepTheLimitOnTheSpotsTheirChipsGoTo()
+        {
+            Enter(balance: 60000);
+            m_Game.Run("click Chip_5000");
+            m_Game.Run("click NeighbourBet");
+            m_Game.Run("click Ne_17");                  // 2, 25, 17, 34, 6
+            m_Game.Run("click Ne_17");
+            Assert.Equal("Maximum Bet Limit is 5000.", Text("m_BottomMessageBox"));
+            m_Game.Run("click Sp_Tier");                // six splits
+            m_Game.Run("click Sp_Tier");
+            Assert.Equal("Maximum Bet Limit is 5000.", Text("m_BottomMessageBox"));
+            Assert.Equal(("5000", "5000"), (Chip("MBet_25"), Chip("H2Bet_Row_4")));
+            Assert.Equal("55000", Text("m_TotalBetPlaced"));
+            Assert.Equal(5000, Coins);
+        }
+
+        [Fact]
+        public void BalanceCountUp_EndsOnTheCoinsLeftAfterAChipPlacedMeanwhile()
+        {
+            Enter();
+            m_Game.Store.UserById("1001").balance = 8000;
+            ZeroRoulette.PlayerData.Instance.SetPlayerBalance(true);     // as the reply to Take does
+            Assert.True(m_Game.WaitFor(() => Text("m_Coins") != "5000.00" && Text("m_Coins") != "8000.00", 2), "no count-up");
+            m_Game.Run("click Chip_10");
+            m_Game.Run("click MBet_1");
+            m_Game.Wait(2.5f);
+            Assert.Equal("7990.00", Text("m_Coins"));
+        }
+
+        [Fact]
         public void Confirm_SendsOneDrawPerNumberWithItsLabelAndReentryRestoresTheBets()
         {
             Enter();
