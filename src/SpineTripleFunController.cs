@@ -32,6 +32,7 @@ public class SpineTripleFunController : MonoBehaviour
     public Sprite[] m_MiddleCircleGlowSprite;
 
     bool showRebet;
+    Coroutine middleSpritesCoroutine;
 
     void Start()
     {
@@ -94,8 +95,7 @@ public class SpineTripleFunController : MonoBehaviour
         trackEntry.Complete += OnAnimationComplete;
     }
     /// <summary>
-    /// Runs until stopped; it is started again on every completed spin, so earlier loops keep
-    /// running alongside.
+    /// Runs until stopped; every completed spin stops the previous loop before starting it again.
     /// </summary>
     IEnumerator CycleMiddleSprites()
     {
@@ -177,7 +177,8 @@ public class SpineTripleFunController : MonoBehaviour
 
         UIManager.Instance.SetWinValueGlow(firstDigit, secondDigit, thirdDigit);
 
-        StartCoroutine(CycleMiddleSprites());
+        if (middleSpritesCoroutine != null) StopCoroutine(middleSpritesCoroutine);
+        middleSpritesCoroutine = StartCoroutine(CycleMiddleSprites());
         Debug.LogError("Animation finished: " + trackEntry.Animation.Name);
         StartCoroutine(DelayedRestore());
                 ApiHandler.Instance.ShowBooster(ApiHandler.Instance.GetBoosterValue());

@@ -79,6 +79,11 @@ public class TriplesTableController : MonoBehaviour
             betHighLights[j].SetActive(enable);
         }
 
+        if (previousIndex != -1 && previousIndex != indexToEnable)
+        {
+            SetButtonColor(previousIndex, 0f);
+        }
+
         // Set visually as selected
         SetButtonColor(indexToEnable, 1f);
         previousIndex = indexToEnable;

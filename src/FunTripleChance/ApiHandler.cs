@@ -151,6 +151,7 @@ namespace FunTripleChance
                 // so the time is re-synced from the server.
                 if (timerCoroutine != null)
                     StopCoroutine(timerCoroutine);
+                timerCoroutine = null;
                 UIManager.Instance.OnCloseButtonClicked();
                 StartGame();
             }
@@ -163,6 +164,7 @@ namespace FunTripleChance
                 Debug.Log("Focus gained — resume or refresh timer");
                 if (timerCoroutine != null)
                     StopCoroutine(timerCoroutine);
+                timerCoroutine = null;
                 UIManager.Instance.OnCloseButtonClicked();
                 StartGame();
             }
@@ -178,6 +180,7 @@ namespace FunTripleChance
         /// </summary>
         public void StartGame()
         {
+            if (internetMonitorCoroutine != null) StopCoroutine(internetMonitorCoroutine);
             internetMonitorCoroutine = StartCoroutine(CheckInternetAndTimerContinuity());
             
             string selectedGame = PlayerPrefs.GetString("SelectedGame", "None");
@@ -284,10 +287,10 @@ namespace FunTripleChance
                     {
                         float incomingTime = minutes * 60 + seconds;                        
 
-                        // The countdown is restarted only when the server value differs. A
-                        // matching value leaves the running coroutine untouched, so there is no
-                        // visible jump.
-                        if (incomingTime != currentTime)
+                        // The countdown is restarted when the server value differs, or when no
+                        // countdown is running. A matching value leaves a running coroutine
+                        // untouched, so there is no visible jump.
+                        if (incomingTime != currentTime || timerCoroutine == null)
                         {
                             currentTime = incomingTime;
 
@@ -936,6 +939,9 @@ namespace FunTripleChance
 
                     PlayerData.Instance.SetPlayerBalance(true);
                     winAmount = 0;
+                    // If the timer froze while this Take was on its way, the countdown has ended;
+                    // fetching the timer restarts it.
+                    if (isTimerFrozen) GetTimer();
                     isTimerFrozen = false;
                     PlayerPrefs.SetInt("FirstRoundCompletedTripleFun", 0);
                     PlayerPrefs.Save();

@@ -23,6 +23,8 @@ namespace FunTripleChance
         private Tween currentTween;
 
         private bool isClicked = false;
+        private bool isHoldTriggered = false;
+        private int holdReleaseFrame = -1;
         private void Awake()
         {
             BetHighLight.SetActive(false);
@@ -61,7 +63,11 @@ namespace FunTripleChance
                         UIManager.Instance.GlowBetOk(true);
                     }
 
-                AddBet(isAll);
+                // The click that ends a hold which already placed bets adds no further bet.
+                if (holdReleaseFrame != Time.frameCount)
+                {
+                    AddBet(isAll);
+                }
         
         }
 
@@ -70,6 +76,7 @@ namespace FunTripleChance
             if (BetButton.interactable)
             {
                 isHolding = true;
+                isHoldTriggered = false;
                 holdCoroutine = StartCoroutine(HoldBetCoroutine());
             }
         }
@@ -80,6 +87,10 @@ namespace FunTripleChance
             {
                 StopCoroutine(holdCoroutine);
             }  
+            if (isHoldTriggered)
+            {
+                holdReleaseFrame = Time.frameCount;
+            }
         }
 
         private IEnumerator HoldBetCoroutine()
@@ -91,6 +102,7 @@ namespace FunTripleChance
                 {
                     yield break;
                 }
+                isHoldTriggered = true;
                 AddBet(); // Keep placing bets until mouse is released or failed flag occurs
 
                 yield return new WaitForSeconds(0.2f); // Adjust speed of repeated bets
@@ -237,6 +249,7 @@ namespace FunTripleChance
 
         public void OnPointerExit(PointerEventData eventData)
         {
+            isClicked = false;
             if (!BetButton.interactable)
             {
                 return;

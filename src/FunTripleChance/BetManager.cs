@@ -145,8 +145,7 @@ namespace FunTripleChance
             foreach (BetData bet in playerRebetsBets)
             {
                 // Restore bets to their respective locations
-                BetData existingBet = new BetData {bet=bet.bet,amount=bet.amount};
-                playerBets.Add(existingBet);
+                AddBets(bet.bet, bet.amount);
                 // Deduct from player's coins
                 PlayerData.Instance.SubtractCoins(bet.amount);
                 bet.bet.betAmount += bet.amount;

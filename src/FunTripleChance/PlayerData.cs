@@ -116,6 +116,8 @@ namespace FunTripleChance
         // Update UI text with coin value
         private void UpdateCoinUI()
         {
+            if (coinAnimationCoroutine != null)
+                StopCoroutine(coinAnimationCoroutine);
             if (m_Coins != null)
             {
                 // Always two decimals, e.g. 12.5 shows as "12.50".

@@ -61,6 +61,7 @@ namespace FunTripleChance
         // cached config + coroutine handles
         private ApiConfig apiConfig;
         private Coroutine m_DayResultsCoroutine;
+        private UnityWebRequest m_DayResultsRequest;
         private string m_BaseUrl;
 
         private void Awake()
@@ -104,7 +105,10 @@ namespace FunTripleChance
             // Stopping the old request means a late response for an earlier date cannot fill the
             // list after a newer query.
             if (m_DayResultsCoroutine != null)
+            {
                 StopCoroutine(m_DayResultsCoroutine);
+                m_DayResultsRequest?.Dispose();
+            }
 
             ClearResults();
             SetLoading(true);
@@ -131,6 +135,7 @@ namespace FunTripleChance
             Debug.Log("DayResults URL: " + url);
             using (UnityWebRequest request = UnityWebRequest.Get(url))
             {
+                m_DayResultsRequest = request;
                 yield return request.SendWebRequest();
 
                 if (request.result == UnityWebRequest.Result.Success)

@@ -99,12 +99,13 @@ namespace FunTripleChance
             rbody.simulated = false;
             rbody.angularVelocity = 0;
 
-            // startAngle is in 0 to 360 while the targets are 0 to -324, so the check below
-            // usually adds 360: e.g. start 200 with digit 9 gives -36+360 = 324.
+            // startAngle is in 0 to 360 while the targets are 0 to -324. The wheel turns towards
+            // lower angles, so the target is kept within one turn below the start: e.g. start 200
+            // with digit 9 stays at -36, start 350 with digit 1 gives -324+360 = 36.
             float startAngle = transform.eulerAngles.z;
             float targetAngle = angles[targetIndex];
 
-            if (targetAngle < startAngle)
+            if (targetAngle <= startAngle - 360)
             {
                 targetAngle += 360;
             }
@@ -125,7 +126,7 @@ namespace FunTripleChance
             float startAngle = angles[targetIndex];
             float endAngle = transform.eulerAngles.z;
 
-            if (startAngle < endAngle)
+            if (startAngle <= endAngle - 360)
             {
                 startAngle += 360;
             }

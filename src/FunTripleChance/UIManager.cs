@@ -192,7 +192,7 @@ namespace FunTripleChance
             }
             else
             {
-                ZoomOff.interactable = true;
+                ZoomOff.interactable = false;
             }
 
             AssignBetButtonSerialNumbers();

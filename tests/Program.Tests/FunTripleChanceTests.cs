@@ -113,6 +113,12 @@ namespace Program.Tests
             Assert.Equal((Balance(m_Game) - total).ToString("F2"), PlayerFixture.Text("m_Coins"));
             Assert.Equal("10", PlayerFixture.Text("Bet_5/totalBetPlaced"));
 
+            // A hold that placed one bet ends with a release over the spot, which adds none.
+            m_Game.Wait(0.1f);
+            m_Game.Run("hold Bet_7 0.25");
+            m_Game.Wait(0.2f);
+            Assert.Equal(10, Spot("Bet_7").betAmount);
+
             m_Game.Run("click Chip_5000");
             m_Game.Run("click Bet_5");
             Assert.Equal("Score Insufficient.", PlayerFixture.Text("m_BottomMessageBox"));
@@ -262,6 +268,56 @@ namespace Program.Tests
             m_Game.Run("click m_TakeButton");
             Assert.True(m_Game.WaitFor(() => PlayerFixture.Text("m_TimerText") != frozen, 4));
             Assert.False(ApiHandler.Instance.isTimerFrozen);
+        }
+
+        [Fact]
+        public void UnclaimedWin_ATakeAnsweredAfterTheFreezeStartsTheTimerAgain()
+        {
+            TakeLeftoverWin();
+            RoundEndsIn(3);
+            var draws = Enumerable.Range(0, 10).Select(d => new { drawno = d.ToString(), drawqty = 1, drawtotal = 1 }).ToArray();
+            Api("/createbet", new { userId = "1001", adminId = "adm-0001", gameId = "g-triplefun", totalBet = "10", draws });
+            m_Game.Wait(3.5f);
+            Enter(7, takeLeftover: false);
+            Assert.True(m_Game.WaitFor(() => ApiHandler.Instance.isTimerFrozen, 12));
+            string frozen = PlayerFixture.Text("m_TimerText");
+
+            // The reply to a Take pressed in the round's last second arrives after the freeze.
+            ApiHandler.Instance.SetTake();
+            Assert.True(m_Game.WaitFor(() => PlayerFixture.Text("m_TimerText") != frozen, 4), "the timer stayed frozen");
+            Assert.False(ApiHandler.Instance.isTimerFrozen);
+        }
+
+        [Fact]
+        public void Take_ABetPlacedWhileTheBalanceCountsUpShowsInTheBalance()
+        {
+            Enter(60);
+            m_Game.Store.UserById("1001").balance += 500;
+            PlayerData.Instance.SetPlayerBalance(true); // as the Take reply does
+            Assert.True(m_Game.WaitFor(() => PlayerData.Instance.GetTotalCoins() == Balance(m_Game), 3));
+            m_Game.Run("click Chip_10");
+            m_Game.Run("click Bet_3");
+            m_Game.Wait(2f);
+
+            Assert.Equal((Balance(m_Game) - 10).ToString("F2"), PlayerFixture.Text("m_Coins"));
+        }
+
+        [Fact]
+        public void Spin_TwoSpinsLeaveOneMiddleSpriteLoopRunning()
+        {
+            Enter(60);
+            var spine = UIManager.Instance.spineTripleFunController;
+            for (int spin = 0; spin < 2; spin++)
+            {
+                spine.targetAnimation = "123";
+                m_Game.Run("click startButton");
+                Assert.True(m_Game.WaitFor(() => PlayerFixture.Text("m_ResultNumber") == "123", 8), "the spin did not complete");
+            }
+            m_Game.Wait(1.2f); // DelayedRestore ends after 1 s
+
+            // The player's own list of the coroutines that the controller runs.
+            var running = (System.Collections.IList)typeof(MonoBehaviour).GetField("m_Coroutines", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(spine);
+            Assert.Equal(1, running.Count);
         }
 
         [Fact]
