@@ -126,6 +126,7 @@ public class PointsManager : MonoBehaviour
         else
         {
             Debug.LogError("UserId not found in PlayerPrefs. Make sure you're logged in first.");
+            refreshButton.interactable = true;
         }
     }
 
@@ -303,6 +304,7 @@ public class PointsManager : MonoBehaviour
             {
                 if (selectedReceivableMap.ContainsKey(id))
                 {
+                    recieveButtons.Remove(selectedReceivableMap[id].GetComponent<Button>());
                     Destroy(selectedReceivableMap[id]);
                 }
             }
@@ -339,6 +341,7 @@ public class PointsManager : MonoBehaviour
             {
                 if (selectedReceivableMap.ContainsKey(id))
                 {
+                    recieveButtons.Remove(selectedReceivableMap[id].GetComponent<Button>());
                     Destroy(selectedReceivableMap[id]);
                 }
             }
@@ -502,6 +505,7 @@ public class PointsManager : MonoBehaviour
             {
                 if (selectedTransferableMap.ContainsKey(id))
                 {
+                    transferButtons.Remove(selectedTransferableMap[id].GetComponent<Button>());
                     Destroy(selectedTransferableMap[id]);
                 }
             }

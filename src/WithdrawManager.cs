@@ -133,9 +133,17 @@ public class WithdrawManager : MonoBehaviour
                 string response = request.downloadHandler.text;
                 Debug.Log("Withdraw Response: " + response);
 
-                JObject json = JObject.Parse(response);
+                JObject json = null;
+                try
+                {
+                    json = JObject.Parse(response);
+                }
+                catch (Exception ex)
+                {
+                    Debug.LogError("Error parsing Withdraw response: " + ex.Message);
+                }
 
-                bool success = json["success"]?.Value<bool>() ?? false;
+                bool success = json?["success"]?.Value<bool>() ?? false;
 
                 if (success)
                 {
@@ -144,7 +152,7 @@ public class WithdrawManager : MonoBehaviour
                 }
                 else
                 {
-                    ShowMessage(json["message"]?.ToString() ?? "Withdraw request failed. Try again.");
+                    ShowMessage(json?["message"]?.ToString() ?? "Withdraw request failed. Try again.");
                 }
             }
             else
@@ -208,6 +216,7 @@ public class WithdrawManager : MonoBehaviour
             else
             {
                 Debug.LogError("GET Error: " + request.error);
+                callback?.Invoke(null);
             }
         }
     }

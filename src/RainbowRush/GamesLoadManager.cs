@@ -326,6 +326,13 @@ namespace RainbowRush
                 lastSelectedGame = gameToLoad;
 
                 // Step 3: Click count
+                foreach (GameInfo game in games)
+                {
+                    if (game != gameToLoad)
+                    {
+                        game.clickCount = 0;
+                    }
+                }
                 gameToLoad.clickCount++;
 
                 // Step 4: Double click = Game load

@@ -283,5 +283,37 @@ namespace Program.Tests
             m_Game.Run("key Return");
             Assert.True(m_Game.WaitFor(() => PlayerPrefs.GetString("SelectedGame") == "Zero Roulette"));
         }
+
+        [Fact]
+        public void Receivables_AfterARowIsAcceptedRejectedOrCancelledTheOthersStillSelect()
+        {
+            foreach (var amount in new[] { "11", "12", "13" })
+                Post("/transfer", new { receiverId = "GK1001", id = "1002", amount, pin = "5678", password = "pass5678" });
+            foreach (var amount in new[] { "31", "32" })
+                Post("/transfer", new { receiverId = "GK1002", id = "1001", amount, pin = "1234", password = "pass1234" });
+            m_Game.LogIn();
+            Assert.True(m_Game.WaitFor(() => PlayerFixture.Find("TransferableRow(Clone)") != null));
+            int rows = PlayerFixture.Find("receivablesParent").transform.childCount;
+            int sent = PlayerFixture.Find("transferablesParent").transform.childCount;
+            double before = Balance("player1");
+
+            m_Game.Run("click ReceivableRow(Clone)");
+            m_Game.Run("click rejectPointsButton");
+            Assert.True(m_Game.WaitFor(() => PlayerFixture.Find("receivablesParent").transform.childCount == rows - 1));
+            m_Game.Run("click ReceivableRow(Clone)");
+            m_Game.Run("click receivePointsButton");
+            Assert.True(m_Game.WaitFor(() => PlayerFixture.Find("receivablesParent").transform.childCount == rows - 2));
+            m_Game.Run("click selectAllReceivablesToggle");
+            m_Game.Run("click receivePointsButton");
+            Assert.True(m_Game.WaitFor(() => PlayerFixture.Find("ReceivableRow(Clone)") == null, 3), "select-all selected nothing");
+            Assert.True(Balance("player1") > before);
+
+            m_Game.Run("click TransferableRow(Clone)");
+            m_Game.Run("click rejectTransferButton");
+            Assert.True(m_Game.WaitFor(() => PlayerFixture.Find("transferablesParent").transform.childCount == sent - 1));
+            m_Game.Run("click selectAllTransferablesToggle");
+            m_Game.Run("click rejectTransferButton");
+            Assert.True(m_Game.WaitFor(() => PlayerFixture.Find("TransferableRow(Clone)") == null, 3), "select-all selected nothing");
+        }
     }
 }

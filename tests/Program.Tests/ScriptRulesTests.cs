@@ -68,5 +68,18 @@ namespace Program.Tests
 
             Assert.Equal("", keyboard.GetActualText());
         }
+
+        [Fact]
+        public void WithdrawManager_HistoryCallsBackWhenTheRequestFails()
+        {
+            var withdraw = new GameObject("withdraw").AddComponent<WithdrawManager>();
+            withdraw.m_BaseUrl = "http://127.0.0.1:1";
+            Newtonsoft.Json.Linq.JArray history = null;
+
+            withdraw.GetWithdrawHistory(h => history = h);
+
+            Assert.True(Player.RunUntil(() => history != null, 5), "the history callback was never called");
+            Assert.Empty(history);
+        }
     }
 }
