@@ -75,7 +75,7 @@ public class DeviceCheck : MonoBehaviour
     IEnumerator CheckDeviceId(string userId)
     {
         string url = m_BaseUrl + "/checkdeviceid?userId=" + userId;
-        UnityWebRequest request = UnityWebRequest.Get(url);
+        using UnityWebRequest request = UnityWebRequest.Get(url);
         yield return request.SendWebRequest();
 
         if (request.result == UnityWebRequest.Result.Success)

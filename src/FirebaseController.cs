@@ -10,6 +10,7 @@ public class FirebaseController : MonoBehaviour
     public Button[] targetObject; // <-- Assign your Buttons from Inspector
 
     private bool firebaseReady = false;
+    private DatabaseReference remoteButtonStateRef;
 
     async void Start()
     {
@@ -44,9 +45,17 @@ public class FirebaseController : MonoBehaviour
 
     private void StartListening()
     {
-        FirebaseDatabase.DefaultInstance
-            .GetReference("remoteButtonState")
-            .ValueChanged += OnRemoteValueChanged;
+        remoteButtonStateRef = FirebaseDatabase.DefaultInstance
+            .GetReference("remoteButtonState");
+        remoteButtonStateRef.ValueChanged += OnRemoteValueChanged;
+    }
+
+    private void OnDestroy()
+    {
+        if (remoteButtonStateRef != null)
+        {
+            remoteButtonStateRef.ValueChanged -= OnRemoteValueChanged;
+        }
     }
 
     private void OnRemoteValueChanged(object sender, ValueChangedEventArgs args)

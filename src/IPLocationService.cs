@@ -21,6 +21,7 @@ public class IPLocationService : MonoBehaviour
     }
 
     private bool isLocationReady = false;
+    private bool isFetchDone = false;
     private float cachedLatitude;
     private float cachedLongitude;
 
@@ -31,13 +32,14 @@ public class IPLocationService : MonoBehaviour
 
     IEnumerator FetchIPLocation()
     {
-        UnityWebRequest request = UnityWebRequest.Get(
+        using UnityWebRequest request = UnityWebRequest.Get(
             "http://ip-api.com/json/?fields=status,lat,lon,city,regionName,country"
         );
         // Timeout is in seconds.
         request.timeout = 10;
 
         yield return request.SendWebRequest();
+        isFetchDone = true;
 
         if (request.result != UnityWebRequest.Result.Success)
         {
@@ -77,8 +79,8 @@ public class IPLocationService : MonoBehaviour
     /// </summary>
     public void GetLatitudeLongitude(Action<float, float> onResult)
     {
-        // Callers asking early wait in a coroutine. If the fetch failed they are never called,
-        // since nothing sets the ready flag again.
+        // Callers asking early wait in a coroutine. If the fetch fails they get (0, 0), as
+        // GetLatitude and GetLongitude return then.
         if (isLocationReady)
         {
             onResult?.Invoke(cachedLatitude, cachedLongitude);
@@ -91,7 +93,7 @@ public class IPLocationService : MonoBehaviour
 
     IEnumerator WaitForLocation(Action<float, float> callback)
     {
-        yield return new WaitUntil(() => isLocationReady);
+        yield return new WaitUntil(() => isLocationReady || isFetchDone);
         callback?.Invoke(cachedLatitude, cachedLongitude);
     }
 

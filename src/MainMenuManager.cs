@@ -301,7 +301,7 @@ public class MainMenuManager : MonoBehaviour
     public IEnumerator GetUserPointsBalance(string userId, System.Action<float> onBalanceReceived)
     {
         string url = m_BaseUrl + m_Balance + "?id=" + userId;
-        UnityWebRequest request = UnityWebRequest.Get(url);
+        using UnityWebRequest request = UnityWebRequest.Get(url);
         yield return request.SendWebRequest();
 
         if (request.result == UnityWebRequest.Result.Success)
@@ -426,7 +426,7 @@ public class MainMenuManager : MonoBehaviour
         {
             // Prepare logout URL
             string logoutUrl = m_BaseUrl + "/logout?id=" + userId;
-            UnityWebRequest request = UnityWebRequest.Get(logoutUrl);
+            using UnityWebRequest request = UnityWebRequest.Get(logoutUrl);
             yield return request.SendWebRequest();
 
             if (request.result == UnityWebRequest.Result.Success)
@@ -458,6 +458,7 @@ public class MainMenuManager : MonoBehaviour
             else
             {
                 Debug.LogWarning("⚠️ Logout request failed: " + request.error);
+                LoadMenu();
             }
         }
         else

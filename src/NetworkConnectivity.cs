@@ -50,7 +50,7 @@ public class NetworkConnectivity : MonoBehaviour
         }
 
         // 2️⃣ Check actual internet using a lightweight request
-        UnityWebRequest request = UnityWebRequest.Head("https://www.google.com");
+        using UnityWebRequest request = UnityWebRequest.Head("https://www.google.com");
         request.timeout = 5;
 
         yield return request.SendWebRequest();

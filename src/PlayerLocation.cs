@@ -27,10 +27,18 @@ public class PlayerLocation : MonoBehaviour
             Debug.Log("Requesting location permission...");
             Permission.RequestUserPermission(Permission.FineLocation);
 
-            // Permission চূড়ান্ত না হয়ে হয়ে পর্যন্ত অপেক্ষা
-            while (!Permission.HasUserAuthorizedPermission(Permission.FineLocation))
+            // Permission চূড়ান্ত না হয়ে হয়ে পর্যন্ত অপেক্ষা (max 30 সেকেন্ড)
+            int maxWait = 30;
+            while (!Permission.HasUserAuthorizedPermission(Permission.FineLocation) && maxWait > 0)
             {
-                yield return null;
+                yield return new WaitForSeconds(1);
+                maxWait--;
+            }
+
+            if (!Permission.HasUserAuthorizedPermission(Permission.FineLocation))
+            {
+                Debug.LogError("Location permission denied.");
+                yield break;
             }
         }
 
@@ -58,11 +66,11 @@ public class PlayerLocation : MonoBehaviour
             maxWait--;
         }
 
-        // A timeout leaves the status at Initializing, so reading continues and lastData may hold
-        // no fix.
-        if (Input.location.status == LocationServiceStatus.Failed)
+        // A timeout leaves the status at Initializing, which counts as a failure like Failed.
+        if (Input.location.status != LocationServiceStatus.Running)
         {
             Debug.LogError("Failed to obtain location.");
+            Input.location.Stop();
             yield break;
         }
 

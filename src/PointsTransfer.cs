@@ -122,7 +122,7 @@ public class PointsTransfer : MonoBehaviour
         string pin = pinInput.text.Trim();
         string amount = amountInput.text.Trim();
         string id = PlayerPrefs.GetString("UserId", "");
-        string password = PlayerPrefs.GetString("Password", "");
+        string password = UserLoginManager.SessionPassword;
 
         if (string.IsNullOrEmpty(receiverId) || string.IsNullOrEmpty(pin) || string.IsNullOrEmpty(amount))
         {
@@ -147,7 +147,7 @@ public class PointsTransfer : MonoBehaviour
         string json = JsonConvert.SerializeObject(requestData);
         Debug.LogError("Sending Transfer Request to: " + transferUrl);
 
-        UnityWebRequest request = new UnityWebRequest(transferUrl, "POST");
+        using UnityWebRequest request = new UnityWebRequest(transferUrl, "POST");
 
         byte[] bodyRaw = System.Text.Encoding.UTF8.GetBytes(json);
         request.uploadHandler = new UploadHandlerRaw(bodyRaw);

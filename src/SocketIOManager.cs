@@ -206,16 +206,19 @@ public class SocketIOManager : MonoBehaviour
 
         socket.OnDisconnected += (sender, e) =>
         {
-            Debug.Log("❌ Disconnected from Socket.IO Server: " + e);
-
-            isConnecting = false;
-
-            // Stop the coroutine
-            if (checkStatusCoroutine != null)
+            UnityMainThreadDispatcher.Instance().Enqueue(() =>
             {
-                StopCoroutine(checkStatusCoroutine);
-                checkStatusCoroutine = null;
-            }
+                Debug.Log("❌ Disconnected from Socket.IO Server: " + e);
+
+                isConnecting = false;
+
+                // Stop the coroutine
+                if (checkStatusCoroutine != null)
+                {
+                    StopCoroutine(checkStatusCoroutine);
+                    checkStatusCoroutine = null;
+                }
+            });
         };
 
 

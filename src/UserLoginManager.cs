@@ -86,6 +86,8 @@ public class UserLoginManager : MonoBehaviour
     private const float LoginButtonCooldownSeconds = 3f;
     private Coroutine loginButtonCooldownCoroutine;
 
+    public static string SessionPassword { get; private set; } = "";
+
     private void Awake()
     {
         apiConfig = Resources.Load<ApiConfig>("ApiConfig");
@@ -532,7 +534,7 @@ public class UserLoginManager : MonoBehaviour
 
         string url = m_BaseUrl + m_Login;
 
-        UnityWebRequest request = new UnityWebRequest(url, "POST");
+        using UnityWebRequest request = new UnityWebRequest(url, "POST");
         byte[] bodyRaw = System.Text.Encoding.UTF8.GetBytes(jsonData);
         request.uploadHandler = new UploadHandlerRaw(bodyRaw);
         request.downloadHandler = new DownloadHandlerBuffer();
@@ -552,7 +554,7 @@ public class UserLoginManager : MonoBehaviour
 
                 PlayerPrefs.SetString("UserId", userId);
                 PlayerPrefs.SetString("AdminId", adminId);
-                PlayerPrefs.SetString("Password", password);
+                SessionPassword = password;
                 PlayerPrefs.SetString("Username", savedUsername);
 
                 JArray games = (JArray)json["games"];
@@ -648,7 +650,7 @@ public class UserLoginManager : MonoBehaviour
         if (!string.IsNullOrEmpty(userId))
         {
             string url = m_BaseUrl + "/logout?id=" + userId;
-            UnityWebRequest request = UnityWebRequest.Get(url);
+            using UnityWebRequest request = UnityWebRequest.Get(url);
             yield return request.SendWebRequest();
 
             if (request.result == UnityWebRequest.Result.Success)
@@ -701,7 +703,7 @@ public class UserLoginManager : MonoBehaviour
     public IEnumerator GetBalance(string userId)
     {
         string url = m_BaseUrl + m_Balance + "?id=" + userId;
-        UnityWebRequest request = UnityWebRequest.Get(url);
+        using UnityWebRequest request = UnityWebRequest.Get(url);
         yield return request.SendWebRequest();
 
         if (request.result == UnityWebRequest.Result.Success)

@@ -81,7 +81,7 @@ namespace RainbowRush
             byte[] jsonBytes = System.Text.Encoding.UTF8.GetBytes(jsonData);
 
             // Manually create UnityWebRequest
-            UnityWebRequest request = new UnityWebRequest(changePasswordApiUrl, "POST");
+            using UnityWebRequest request = new UnityWebRequest(changePasswordApiUrl, "POST");
 
             request.uploadHandler = new UploadHandlerRaw(jsonBytes);
             request.downloadHandler = new DownloadHandlerBuffer();
@@ -94,9 +94,17 @@ namespace RainbowRush
                 string jsonResponse = request.downloadHandler.text;
                 Debug.Log($"Change Password Response: {jsonResponse}");
 
-                ChangePasswordResponse response = JsonUtility.FromJson<ChangePasswordResponse>(jsonResponse);
+                ChangePasswordResponse response = null;
+                try
+                {
+                    response = JsonUtility.FromJson<ChangePasswordResponse>(jsonResponse);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError($"Change Password parse error: {e.Message}");
+                }
 
-                if (response.status)
+                if (response != null && response.status)
                 {
                     ShowMessage("Password updated successfully.", Color.green);
                     Debug.Log($"Message Box Updated: {m_MessageBox.text}");
@@ -104,7 +112,7 @@ namespace RainbowRush
 
                 else
                 {
-                    ShowMessage($"Failed: {response.message}", Color.red);
+                    ShowMessage($"Failed: {response?.message}", Color.red);
                 }
             }
             else

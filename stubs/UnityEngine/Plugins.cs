@@ -232,9 +232,11 @@ namespace Firebase.Database
     }
 
     /// <summary>A path in the local JSON file named by FIREBASE_DATABASE. ValueChanged fires on the main
-    /// thread when a listener is added, and again whenever the value in the file changes.</summary>
+    /// thread when a listener is added, and again whenever the value in the file changes, until the
+    /// listener is removed (as in Firebase, a destroyed listener's object does not remove it).</summary>
     public sealed class DatabaseReference
     {
+        static readonly Dictionary<(string, Delegate), Action> s_Hooks = new Dictionary<(string, Delegate), Action>();
         readonly string m_Path;
         internal DatabaseReference(string path) { m_Path = path; }
         public string Key => m_Path.Substring(m_Path.LastIndexOf('/') + 1);
@@ -249,7 +251,6 @@ namespace Firebase.Database
                 Action hook = null;
                 hook = () =>
                 {
-                    if (value.Target is UnityEngine.Object o && !o) { Player.RemoveFrameHook(hook); return; }
                     if (!first && Time.realtimeSinceStartup < next) return;
                     next = Time.realtimeSinceStartup + 1f;
                     var args = Read();
@@ -259,9 +260,10 @@ namespace Firebase.Database
                     last = now;
                     value(this, args);
                 };
+                s_Hooks[(m_Path, value)] = hook;
                 Player.AddFrameHook(hook);
             }
-            remove { }
+            remove { if (s_Hooks.Remove((m_Path, value), out var hook)) Player.RemoveFrameHook(hook); }
         }
 
         ValueChangedEventArgs Read()

@@ -166,5 +166,42 @@ namespace Program.Tests
         }
 
         static T Find<T>(string path, bool includeInactive = false) => Player.Find(path, includeInactive).GetComponent<T>();
+
+        [Fact]
+        public void Login_WithRememberMeOffLeavesNoPasswordInThePrefs()
+        {
+            m_Game.ToLogin();
+            if (Find<UnityEngine.UI.Toggle>("rememberMeToggle").isOn) m_Game.Run("click rememberMeToggle");
+            m_Game.LogIn();
+
+            Assert.False(PlayerPrefs.HasKey("Password"));
+            Assert.DoesNotContain("pass1234", System.IO.File.ReadAllText(System.Environment.GetEnvironmentVariable("UNITY_PREFS")));
+        }
+
+        [Fact]
+        public void RemoteButtonState_TheLeftLoginSceneStopsListening()
+        {
+            string file = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllText(file, "{\"remoteButtonState\": 1}");
+            System.Environment.SetEnvironmentVariable("FIREBASE_DATABASE", file);
+            int heard = 0;
+            System.Action<string, string, LogType> count = (message, stack, type) => { if (message.Contains("remoteButtonState changed")) heard++; };
+            Application.logMessageReceived += count;
+            try
+            {
+                m_Game.LogIn();
+                Assert.Equal(1, heard);
+
+                System.IO.File.WriteAllText(file, "{\"remoteButtonState\": 0}");
+                m_Game.Wait(2.5f);
+                Assert.Equal(1, heard);
+            }
+            finally
+            {
+                Application.logMessageReceived -= count;
+                System.Environment.SetEnvironmentVariable("FIREBASE_DATABASE", null);
+                System.IO.File.Delete(file);
+            }
+        }
     }
 }

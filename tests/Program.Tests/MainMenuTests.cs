@@ -283,5 +283,23 @@ namespace Program.Tests
             m_Game.Run("key Return");
             Assert.True(m_Game.WaitFor(() => PlayerPrefs.GetString("SelectedGame") == "Zero Roulette"));
         }
+
+        [Fact]
+        public void Logout_WithTheServerDownStillOpensTheLogin()
+        {
+            m_Game.LogIn();
+            Assert.True(m_Game.WaitFor(() => Find<Button>("LogoutButton").interactable, 2));
+            m_Game.StopServer();
+            try
+            {
+                m_Game.Run("click LogoutButton");
+                Assert.True(m_Game.WaitFor(() => PlayerFixture.Scene == "Login-Exe", 5));
+            }
+            finally
+            {
+                m_Game.StartServer();
+                m_Game.WaitFor(() => NetworkConnectivity.Instance.IsInternetAvailable(), 12);
+            }
+        }
     }
 }

@@ -68,5 +68,25 @@ namespace Program.Tests
 
             Assert.Equal("", keyboard.GetActualText());
         }
+
+        [Fact]
+        public void IPLocationService_AnEarlyCallerHearsBackWhenTheLookupFails()
+        {
+            string server = System.Environment.GetEnvironmentVariable("STANDIN_SERVER");
+            System.Environment.SetEnvironmentVariable("STANDIN_SERVER", "http://127.0.0.1:9");
+            try
+            {
+                var service = new GameObject("location").AddComponent<IPLocationService>();
+                Vector2? heard = null;
+                service.GetLatitudeLongitude((lat, lon) => heard = new Vector2(lat, lon));
+
+                Assert.True(Player.RunUntil(() => heard != null, 5));
+                Assert.Equal(Vector2.zero, heard);
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("STANDIN_SERVER", server);
+            }
+        }
     }
 }
