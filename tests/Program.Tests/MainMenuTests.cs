@@ -315,5 +315,23 @@ namespace Program.Tests
             m_Game.Run("click rejectTransferButton");
             Assert.True(m_Game.WaitFor(() => PlayerFixture.Find("TransferableRow(Clone)") == null, 3), "select-all selected nothing");
         }
+
+        [Fact]
+        public void Logout_WithTheServerDownStillOpensTheLogin()
+        {
+            m_Game.LogIn();
+            Assert.True(m_Game.WaitFor(() => Find<Button>("LogoutButton").interactable, 2));
+            m_Game.StopServer();
+            try
+            {
+                m_Game.Run("click LogoutButton");
+                Assert.True(m_Game.WaitFor(() => PlayerFixture.Scene == "Login-Exe", 5));
+            }
+            finally
+            {
+                m_Game.StartServer();
+                m_Game.WaitFor(() => NetworkConnectivity.Instance.IsInternetAvailable(), 12);
+            }
+        }
     }
 }
