@@ -36,6 +36,17 @@ namespace Program.Tests
 
         static void TakeLeftoverWin() => Api("/take", new { id = "1001", gameId = "g-triplefun" });
 
+        /// <summary>Bets 1 on every digit in a round that ends at once, leaves the win untaken and enters with 7 s left.</summary>
+        void EnterWithAnUntakenWin()
+        {
+            TakeLeftoverWin();
+            RoundEndsIn(3);
+            var draws = Enumerable.Range(0, 10).Select(d => new { drawno = d.ToString(), drawqty = 1, drawtotal = 1 }).ToArray();
+            Api("/createbet", new { userId = "1001", adminId = "adm-0001", gameId = "g-triplefun", totalBet = "10", draws });
+            m_Game.Wait(3.5f);
+            Enter(7, takeLeftover: false);
+        }
+
         /// <summary>Enters Triple Fun from the lobby (logging in if needed) with SECONDS left in the round, with 5000 unless TAKELEFTOVER is off.</summary>
         void Enter(int seconds, bool takeLeftover = true)
         {
@@ -251,12 +262,7 @@ namespace Program.Tests
         [Fact]
         public void UnclaimedWin_LightsTakeOnReEntryAndFreezesTheNextRoundEndUntilTaken()
         {
-            TakeLeftoverWin();
-            RoundEndsIn(3);
-            var draws = Enumerable.Range(0, 10).Select(d => new { drawno = d.ToString(), drawqty = 1, drawtotal = 1 }).ToArray();
-            Api("/createbet", new { userId = "1001", adminId = "adm-0001", gameId = "g-triplefun", totalBet = "10", draws });
-            m_Game.Wait(3.5f);
-            Enter(7, takeLeftover: false);
+            EnterWithAnUntakenWin();
 
             Assert.True(PlayerFixture.Find("m_TakeButton").GetComponent<Button>().interactable);
             Assert.NotEqual("0", PlayerFixture.Text("m_TotalWinAmount"));
@@ -273,12 +279,7 @@ namespace Program.Tests
         [Fact]
         public void UnclaimedWin_ATakeAnsweredAfterTheFreezeStartsTheTimerAgain()
         {
-            TakeLeftoverWin();
-            RoundEndsIn(3);
-            var draws = Enumerable.Range(0, 10).Select(d => new { drawno = d.ToString(), drawqty = 1, drawtotal = 1 }).ToArray();
-            Api("/createbet", new { userId = "1001", adminId = "adm-0001", gameId = "g-triplefun", totalBet = "10", draws });
-            m_Game.Wait(3.5f);
-            Enter(7, takeLeftover: false);
+            EnterWithAnUntakenWin();
             Assert.True(m_Game.WaitFor(() => ApiHandler.Instance.isTimerFrozen, 12));
             string frozen = PlayerFixture.Text("m_TimerText");
 
