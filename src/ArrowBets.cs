@@ -24,7 +24,7 @@ public class ArrowBets : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
     public List<Button> betButtons = new List<Button>();
 
     [Header("Filter Settings")]
-    public bool skipByUnitDigit = false; // NEW FLAG
+    public bool skipByUnitDigit = false;
 
     [Header("UI Elements")]
     public Button updateButton;          // Button to trigger update

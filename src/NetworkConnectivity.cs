@@ -41,7 +41,7 @@ public class NetworkConnectivity : MonoBehaviour
 
     IEnumerator CheckInternetConnection()
     {
-        // 1️⃣ Check network reachability
+        // Check network reachability
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             isInternetAvailable = false;
@@ -49,7 +49,7 @@ public class NetworkConnectivity : MonoBehaviour
             yield break;
         }
 
-        // 2️⃣ Check actual internet using a lightweight request
+        // Check actual internet using a lightweight request
         using UnityWebRequest request = UnityWebRequest.Head("https://www.google.com");
         request.timeout = 5;
 

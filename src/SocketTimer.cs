@@ -149,14 +149,14 @@ public class SocketTimer : MonoBehaviour
 
     private void ConnectSocket()
     {
-        // 1. Check for existing active connection
+        // Check for existing active connection
         if (socket != null && socket.Connected)
         {
             Debug.Log("...⚠️ Socket already connected. Skipping ConnectSocket.");
             return;
         }
 
-        // 2. Cleanup any old socket
+        // Cleanup any old socket
         if (socket != null)
         {
             Debug.Log("..Disposing previous socket connection...");
@@ -169,12 +169,12 @@ public class SocketTimer : MonoBehaviour
 
         print("++Connecting to Socket.IO server...");
 
-        // 3. Prepare userId & query
+        // Prepare userId & query
         string userId = PlayerPrefs.GetString("UserId");
         // Reconnection is off, so after a drop nothing reconnects unless ConnectSocket runs again.
         string connectionUrl = $"{m_SocketTimerUrl}?userId={Uri.EscapeDataString(userId)}";
 
-        // 4. Create socket instance ONCE
+        // Create socket instance ONCE
         socket = new SocketIOUnity(m_SocketTimerUrl, new SocketIOOptions
         {
             Transport = SocketIOClient.Transport.TransportProtocol.WebSocket,
@@ -186,10 +186,10 @@ public class SocketTimer : MonoBehaviour
             ExtraHeaders = new Dictionary<string, string>()
         });
 
-        // 5. JSON serializer
+        // JSON serializer
         socket.JsonSerializer = new SocketIOClient.Newtonsoft.Json.NewtonsoftJsonSerializer();
 
-        // 6.🧩 Event: On Connected
+        // Event: On Connected
         socket.OnConnected += (sender, e) =>
         {
             // Socket callbacks arrive off the main thread; PlayerPrefs and Unity objects are
@@ -221,7 +221,7 @@ public class SocketTimer : MonoBehaviour
             {
                 try
                 {
-                    // Option 1: Deserialize to a List<TimerData>
+                    // Deserialize to a List<TimerData>
                     List<TimerData> timerList = JsonConvert.DeserializeObject<List<TimerData>>(response.ToString());
 
                     if (timerList != null && timerList.Count > 0)
@@ -292,19 +292,19 @@ public class SocketTimer : MonoBehaviour
             });
         });
 
-        // 8. Event: OnDisconnect
+        // Event: OnDisconnect
         socket.OnDisconnected += (sender, e) =>
         {
             Debug.Log("❌ Disconnected from Socket.IO Server: " + e);
         };
-        // 9. Event: OnReconnectAttempt
+        // Event: OnReconnectAttempt
 
         socket.OnReconnectAttempt += (sender, e) =>
         {
             Debug.Log("Reconnect attempt...");
         };
 
-        // 10.Connect safely
+        // Connect safely
         socket.Connect();
     }
     public void EmitSocketTimerPayload()

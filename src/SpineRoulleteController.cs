@@ -1,7 +1,7 @@
 using UnityEngine;
 using Spine.Unity;
 using UnityEngine.UI;
-using Spine; // Added for TrackEntry
+using Spine; // for TrackEntry
 using static FunRoulette.UIManager;
 using FunRoulette;
 using UnityEngine.Rendering;

@@ -94,7 +94,7 @@ namespace RainbowRush
         }
 
 
-        // A. Keyboard navigation support for all scenes
+        // Keyboard navigation support for all scenes
 
         void Update()
         {
@@ -191,7 +191,7 @@ namespace RainbowRush
 
         void UpdateSelectionVisual()
         {
-            // Step 1: Hide all game hovers
+            // Hide all game hovers
             foreach (GameInfo game in games)
             {
                 if (game.gameHover != null)
@@ -200,7 +200,7 @@ namespace RainbowRush
                 }
             }
 
-            // Step 2: Show only currently selected game hover
+            // Show only currently selected game hover
             if (currentSelectedIndex >= 0 && currentSelectedIndex < games.Length)
             {
                 GameInfo selectedGame = games[currentSelectedIndex];
@@ -249,7 +249,7 @@ namespace RainbowRush
             isKeyboardNavigationActive = false;
             currentSelectedIndex = -1;
 
-            // Step 1: hide (active false) all game hovers
+            // Hide (active false) all game hovers
             foreach (GameInfo game in games)
             {
                 if (game.gameHover != null)
@@ -311,13 +311,13 @@ namespace RainbowRush
             // ============ EXE BUILD LOGIC ============
             if (isExeBuild)
             {
-                // Step 1: Unselect previous
+                // Unselect previous
                 if (lastSelectedGame != null && lastSelectedGame.gameHover != null)
                 {
                     lastSelectedGame.gameHover.SetActive(false);
                 }
 
-                // Step 2: Select current
+                // Select current
                 if (gameToLoad.gameHover != null)
                 {
                     gameToLoad.gameHover.SetActive(true);
@@ -325,7 +325,7 @@ namespace RainbowRush
 
                 lastSelectedGame = gameToLoad;
 
-                // Step 3: Click count
+                // Click count
                 foreach (GameInfo game in games)
                 {
                     if (game != gameToLoad)
@@ -335,7 +335,7 @@ namespace RainbowRush
                 }
                 gameToLoad.clickCount++;
 
-                // Step 4: Double click = Game load
+                // Double click = Game load
                 if (gameToLoad.clickCount >= 2)
                 {
                     gameToLoad.clickCount = 0;
@@ -356,7 +356,7 @@ namespace RainbowRush
 
         IEnumerator HandleGameLoadWithHover(GameInfo gameInfo)
         {
-            // Step 0: Set loading state to true (disable all inputs)
+            // Set loading state to true (disable all inputs)
             isLoadingGame = true;
 
             // === PLAY AUDIO FIRST ===
@@ -366,7 +366,7 @@ namespace RainbowRush
                 gameLoadAudioSource.PlayOneShot(gameLoadClip);
             }
 
-            // Step 1: Hide all other game holds
+            // Hide all other game holds
             foreach (GameInfo game in games)
             {
                 if (game != gameInfo && game.gameHover != null)
@@ -375,13 +375,13 @@ namespace RainbowRush
                 }
             }
 
-            // Step 2: Show current game hover/hold
+            // Show current game hover/hold
             if (gameInfo.gameHover != null)
             {
                 gameInfo.gameHover.SetActive(true);
             }
 
-            // Step 3: Ensure gameHold always stays visible
+            // Ensure gameHold always stays visible
             if (gameInfo.gameHold != null)
             {
                 gameInfo.gameHold.SetActive(true);
@@ -463,7 +463,7 @@ namespace RainbowRush
 
             yield return new WaitForSeconds(0.5f);
 
-            // Step 4: Start loading scene ASYNC (so that we can keep animation running)
+            // Start loading scene ASYNC (so that we can keep animation running)
             if (!string.IsNullOrEmpty(gameInfo.sceneToLoad))
             {
                 PlayerPrefs.SetString("SelectedGame", gameInfo.gameName);
@@ -490,7 +490,7 @@ namespace RainbowRush
                 }
             }
 
-            // Step 5: Reset loading state (for returning to this scene later)
+            // Reset loading state (for returning to this scene later)
             isLoadingGame = false;
         }
 
@@ -513,7 +513,7 @@ namespace RainbowRush
         }
 
 
-        // C. Hide all game holds (called from other scripts)
+        // Hide all game holds (called from other scripts)
         public void HideAllGameHolds()
         {
             if (isLoadingGame)
@@ -537,7 +537,7 @@ namespace RainbowRush
         }
 
 
-        // D. Get currently selected game name (for other scripts)
+        // Get currently selected game name (for other scripts)
         public string GetCurrentSelectedGameName()
         {
             if (currentSelectedIndex >= 0 && currentSelectedIndex < games.Length)
