@@ -246,8 +246,8 @@ public class ArrowBets : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
 
     public void BetButtonClicked(Button btn)
     {
-        FunTripleChance.BetAmount currentBetAmount = btn.GetComponent<FunTripleChance.BetAmount>();
-        currentBetAmount.OnBetButtonClicked(isAllSound);
+        FunTripleChance.BetAmount betAmount = btn.GetComponent<FunTripleChance.BetAmount>();
+        betAmount.OnBetButtonClicked(isAllSound);
     }
 
     public bool isAllSound = false;

@@ -132,7 +132,7 @@ public class MainMenuManager : MonoBehaviour
 
         if (PlayerPrefs.GetInt("FirstTimeMainMenu", 1) == 1)
         {
-            CheckAuthAim();
+            CheckAuthAnim();
             PlayerPrefs.SetInt("FirstTimeMainMenu", 0);
             PlayerPrefs.Save();
         }
@@ -533,7 +533,7 @@ public class MainMenuManager : MonoBehaviour
         PointTransferPanel.SetActive(false);
     }
 
-    void CheckAuthAim()
+    void CheckAuthAnim()
     {
 
         if (isExeBuild)

@@ -24,9 +24,9 @@ public class ShineStar : MonoBehaviour
             if (cg == null)
                 cg = star.AddComponent<CanvasGroup>();
 
-            bool isA = (i % 2 == 0);
-            cg.alpha = isA ? maxAlpha : minAlpha;
-            AnimateStar(cg, isA);
+            bool startsBright = (i % 2 == 0);
+            cg.alpha = startsBright ? maxAlpha : minAlpha;
+            AnimateStar(cg, startsBright);
         }
     }
 

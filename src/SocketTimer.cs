@@ -210,8 +210,8 @@ public class SocketTimer : MonoBehaviour
                     adminId = PlayerPrefs.GetString("AdminId"),
                     gameId = gameId
                 };
-                string jsonPayload2 = JsonConvert.SerializeObject(payLoadObj);
-                socket.EmitStringAsJSON("timerData", jsonPayload2);
+                string jsonPayload = JsonConvert.SerializeObject(payLoadObj);
+                socket.EmitStringAsJSON("timerData", jsonPayload);
             });
         };
 
