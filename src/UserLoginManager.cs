@@ -454,10 +454,9 @@ public class UserLoginManager : MonoBehaviour
                 username = usernameInput.text.Trim();
                 password = "";
 
-                KeyboardManager keyboardManager = m_passwordKeyboardManager;
-                if (keyboardManager != null && keyboardManager.isPassword)
+                if (m_passwordKeyboardManager != null && m_passwordKeyboardManager.isPassword)
                 {
-                    password = keyboardManager.GetActualText().Trim();
+                    password = m_passwordKeyboardManager.GetActualText().Trim();
                 }
                 else
                 {
@@ -548,14 +547,13 @@ public class UserLoginManager : MonoBehaviour
 
             if (json["success"]?.Value<bool>() == true)
             {
-                string savedUsername = username;
                 string userId = json["_id"]?.ToString();
                 string adminId = json["adminId"]?.ToString();
 
                 PlayerPrefs.SetString("UserId", userId);
                 PlayerPrefs.SetString("AdminId", adminId);
                 SessionPassword = password;
-                PlayerPrefs.SetString("Username", savedUsername);
+                PlayerPrefs.SetString("Username", username);
 
                 JArray games = (JArray)json["games"];
                 Debug.LogError("....Games Array: " + games);

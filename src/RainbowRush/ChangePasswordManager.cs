@@ -71,7 +71,7 @@ namespace RainbowRush
             // Prepare JSON body
             string jsonData = JsonConvert.SerializeObject(new Dictionary<string, string>
             {
-                { "user_id", userId.ToString() },
+                { "user_id", userId },
                 { "old_pass", oldPass },
                 { "new_pass", newPass },
                 { "confirm_pass", confirmPass }
