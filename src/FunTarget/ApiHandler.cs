@@ -176,8 +176,7 @@ namespace FunTarget
 
             string userId = PlayerPrefs.GetString("UserId");
             string adminId = PlayerPrefs.GetString("AdminId");
-            string gameIdFun = gameId;
-            string url = $"{m_BaseUrl}{m_GetLoadData}?id={userId}&gameId={gameIdFun}&adminId={adminId}";
+            string url = $"{m_BaseUrl}{m_GetLoadData}?id={userId}&gameId={gameId}&adminId={adminId}";
             StartCoroutine(GetRequest(url, ProcessGetLoadDataResponse));
         }
 
@@ -771,8 +770,7 @@ namespace FunTarget
         public void GetWinAmount()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameIdUsed = gameId;
-            string url = m_BaseUrl + "/win" + "?id=" + userId + "&gameId=" + gameIdUsed;
+            string url = m_BaseUrl + "/win" + "?id=" + userId + "&gameId=" + gameId;
             StartCoroutine(GetRequest(url, ProcessWinAmountResponse));
         }
 
@@ -809,11 +807,10 @@ namespace FunTarget
         public void SetTake()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameIdUsed = gameId;
             TakeRequestBody requestBody = new TakeRequestBody
             {
                 id = userId,
-                gameId = gameIdUsed
+                gameId = gameId
             };
             string url = m_BaseUrl + m_Take;
             string body = JsonUtility.ToJson(requestBody);
@@ -887,8 +884,7 @@ namespace FunTarget
         public void CheckWheelRandom()
         {
             string adminId = PlayerPrefs.GetString("AdminId");
-            string gameIdUsed = gameId;
-            string url = m_BaseUrl + "/checkwheel" + "?adminId=" + adminId + "&gameId=" + gameIdUsed;
+            string url = m_BaseUrl + "/checkwheel" + "?adminId=" + adminId + "&gameId=" + gameId;
             StartCoroutine(GetRequest(url, ProcessCheckWheelResponse));
         }
 
@@ -917,8 +913,7 @@ namespace FunTarget
         public void CheckPreviousRandomNumber()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameIdUsed = gameId;
-            string url = m_BaseUrl + "/getlastwinnumber" + "?userId=" + userId + "&gameId=" + gameIdUsed;
+            string url = m_BaseUrl + "/getlastwinnumber" + "?userId=" + userId + "&gameId=" + gameId;
             StartCoroutine(GetRequest(url, ProcessPreviousRandomNumberResponse));
         }
 
@@ -1089,8 +1084,7 @@ namespace FunTarget
         public void GetPreviousBetData()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameIdUsed = gameId;
-            string url = m_BaseUrl + "/getBetData" + "?userId=" + userId + "&gameId=" + gameIdUsed;
+            string url = m_BaseUrl + "/getBetData" + "?userId=" + userId + "&gameId=" + gameId;
 
             StartCoroutine(GetRequest(url, ProcessPreviousBetData));
         }
