@@ -455,7 +455,7 @@ namespace Lucky16Cards
                 }
                 else if (time == 0f)
                 {
-                    UIManager.Instance.m_TimerText.text = "0"; // Force set 0 to fix UI stuck bug
+                    UIManager.Instance.m_TimerText.text = "0"; // Force set 0
                 }
             }
 

@@ -472,7 +472,7 @@ namespace Lucky16Cards
        
             SoundManager.Instance.PlayBetSound();
 
-            // Step 1: If this is a special bet, clear those too
+            // If this is a special bet, clear those too
             if (isSpecialBet && specialBetTargets != null && specialBetTargets.Length > 0)
             {
                 foreach (var target in specialBetTargets)
@@ -495,7 +495,7 @@ namespace Lucky16Cards
                 }
             }
 
-            // Step 2: Refund this bet
+            // Refund this bet
             if (betAmount > 0 && useCoins)
             {
                 PlayerData.Instance.AddCoins(betAmount);
@@ -504,12 +504,12 @@ namespace Lucky16Cards
             betAmount = 0;
             SetCurrentBetAmountOnChips();
 
-            // Step 3: Remove this bet from BetManager
+            // Remove this bet from BetManager
             BetManager.Instance.RemoveSpecificBet(this);
             UIManager.Instance.SetTotalBetPlacedValue();
 
 
-            // Step 4: If no bets remaining, stop the cancel glow
+            // If no bets remaining, stop the cancel glow
             if (BetManager.Instance.GetTotalBetAmount() < 1 && ApiHandler.Instance.isExeBuild)
             {
                 UIManager.Instance.StopCancelGlow();
