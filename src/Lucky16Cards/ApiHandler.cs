@@ -210,7 +210,6 @@ namespace Lucky16Cards
             this.gameId = SELSAVIO.GameDataManager.GetGameId(selectedGame);
             string userId = PlayerPrefs.GetString("UserId");
             string adminId = PlayerPrefs.GetString("AdminId");
-            string gameId = this.gameId;
 
             var url = $"{m_BaseUrl}{m_GetLoadData}?id={userId}&gameId={gameId}&adminId={adminId}";
             StartCoroutine(
@@ -670,7 +669,6 @@ namespace Lucky16Cards
         public void GetWinAmount()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameId = this.gameId;
             string url = $"{m_BaseUrl}/win?id={userId}&gameId={gameId}";
             StartCoroutine(GetRequest(url, ProcessWinAmountResponse));
         }
@@ -792,8 +790,8 @@ namespace Lucky16Cards
                     // Here drawno is split as exactly first character and second character. The
                     // history and bet-data handlers instead use all but the last character plus
                     // the last one. Both agree only for two-character codes.
-                    string cardName = drawno[0].ToString().ToString();
-                    string cardType = drawno[1].ToString().ToString();
+                    string cardName = drawno[0].ToString();
+                    string cardType = drawno[1].ToString();
 
                     Debug.Log("Card Name (Outer): " + cardName);
                     Debug.Log("Card Type (Inner): " + cardType);
@@ -842,7 +840,6 @@ namespace Lucky16Cards
         public void SetTake()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameId = this.gameId;
             string url = m_BaseUrl + m_Take;
 
             TakeRequestBody body = new TakeRequestBody
@@ -913,7 +910,6 @@ namespace Lucky16Cards
         public void CheckWheelRandom()
         {
             string adminId = PlayerPrefs.GetString("AdminId");
-            string gameId = this.gameId;
             string url = $"{m_BaseUrl}/checkwheel?adminId={adminId}&gameId={gameId}";
             StartCoroutine(GetRequest(url, ProcessCheckWheelResponse));
         }
@@ -945,7 +941,6 @@ namespace Lucky16Cards
         public void CheckPreviousRandomNumber()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameId = this.gameId;
             string url = $"{m_BaseUrl}/getlastwinnumber?userId={userId}&gameId={gameId}";
             StartCoroutine(GetRequest(url, ProcessPreviousRandomNumberResponse));
         }
@@ -1010,7 +1005,6 @@ namespace Lucky16Cards
         {
             string userId = PlayerPrefs.GetString("UserId");
             string adminId = PlayerPrefs.GetString("AdminId");
-            string gameId = this.gameId;
 
             var body = new CreateBetBody
             {
@@ -1119,7 +1113,6 @@ namespace Lucky16Cards
         public void GetPreviousBetData()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameId = this.gameId;
             string url = $"{m_BaseUrl}/getBetData?userId={userId}&gameId={gameId}";
 
             StartCoroutine(GetRequest(url, ProcessPreviousBetData));

@@ -45,11 +45,9 @@ namespace Lucky16Cards
 
         public void ClearAllData()
         {
-            var halfPeriods = m_HistoryBaseParent;
-
             // Destroy is deferred to the end of the frame, so the children stay visible to code
             // that runs in this same frame.
-            foreach (Transform t in halfPeriods)
+            foreach (Transform t in m_HistoryBaseParent)
             {
                 Destroy(t.gameObject);
             }
