@@ -39,8 +39,8 @@ public class Roulette : MonoBehaviour
      public string m_BoosterValue; 
     public float RotatePower = 600f;
     public float StopTime = 2f;
-    private Rigidbody2D rbody1;
-    private Rigidbody2D rbody2;
+    private Rigidbody2D outerBody;
+    private Rigidbody2D innerBody;
     private Dictionary<string, float> innerRewards = new Dictionary<string, float>();
     private Dictionary<string, float> outerRewards = new Dictionary<string, float>();
     private bool isSpinning;
@@ -53,8 +53,8 @@ public class Roulette : MonoBehaviour
         m_CardName.gameObject.SetActive(false);
         m_CardType.gameObject.SetActive(false);
         m_BoosterImage.gameObject.SetActive(false);
-        rbody1 = Out.GetComponent<Rigidbody2D>();
-        rbody2 = In.GetComponent<Rigidbody2D>();
+        outerBody = Out.GetComponent<Rigidbody2D>();
+        innerBody = In.GetComponent<Rigidbody2D>();
         // Suit angles on the inner wheel, in degrees; they are negative because the inner wheel
         // spins clockwise.
         innerRewards["C"] = 0f;
@@ -127,13 +127,13 @@ public class Roulette : MonoBehaviour
         m_CardName.gameObject.SetActive(false);
         m_CardType.gameObject.SetActive(false);
         m_BoosterImage.gameObject.SetActive(false);
-        rbody1.simulated = true;
-        rbody2.simulated = true;
+        outerBody.simulated = true;
+        innerBody.simulated = true;
 
         // The wheels spin in opposite directions; the ease-in below keeps each wheel turning the
         // same way it was already spinning.
-        rbody1.angularVelocity = RotatePower;
-        rbody2.angularVelocity = -RotatePower;
+        outerBody.angularVelocity = RotatePower;
+        innerBody.angularVelocity = -RotatePower;
 
         isSpinning = true;
         StartCoroutine(StopAtTarget());
@@ -143,25 +143,25 @@ public class Roulette : MonoBehaviour
     {
         yield return new WaitForSeconds(StopTime);
 
-        rbody1.simulated = false;
-        rbody2.simulated = false;
-        rbody1.angularVelocity = 0f;
-        rbody2.angularVelocity = 0f;
+        outerBody.simulated = false;
+        innerBody.simulated = false;
+        outerBody.angularVelocity = 0f;
+        innerBody.angularVelocity = 0f;
 
-        float currentAngle1 = Out.transform.eulerAngles.z;
-        float currentAngle2 = In.transform.eulerAngles.z;
+        float currentOuterAngle = Out.transform.eulerAngles.z;
+        float currentInnerAngle = In.transform.eulerAngles.z;
 
-        float targetAngle1 = outerRewards.ContainsKey(OutterStop) ? outerRewards[OutterStop] : currentAngle1;
-        float targetAngle2 = innerRewards.ContainsKey(InnerStop) ? innerRewards[InnerStop] : currentAngle2;
+        float targetOuterAngle = outerRewards.ContainsKey(OutterStop) ? outerRewards[OutterStop] : currentOuterAngle;
+        float targetInnerAngle = innerRewards.ContainsKey(InnerStop) ? innerRewards[InnerStop] : currentInnerAngle;
 
         // The outer target is pushed past the current angle so the wheel keeps turning forward.
         // For example, with current 300 and target 22, the target becomes 382, a 82-degree move.
-        if (targetAngle1 < currentAngle1) targetAngle1 += 360;
+        if (targetOuterAngle < currentOuterAngle) targetOuterAngle += 360;
         // The inner wheel spins negatively, so its target is moved below the current angle.
-        if (targetAngle2 > currentAngle2) targetAngle2 -= 360;
+        if (targetInnerAngle > currentInnerAngle) targetInnerAngle -= 360;
 
-        StartCoroutine(SmoothRotate(Out, currentAngle1, targetAngle1, 1f));
-        StartCoroutine(SmoothRotate(In, currentAngle2, targetAngle2, 1f));
+        StartCoroutine(SmoothRotate(Out, currentOuterAngle, targetOuterAngle, 1f));
+        StartCoroutine(SmoothRotate(In, currentInnerAngle, targetInnerAngle, 1f));
     }
 
     private IEnumerator SmoothRotate(GameObject wheel, float startAngle, float targetAngle, float duration)
