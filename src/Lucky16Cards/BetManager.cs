@@ -257,7 +257,7 @@ namespace Lucky16Cards
 
         public float GetTotalBetAmount()
         {
-            float totalBetAmoutn = 0;
+            float totalBetAmount = 0;
 
             foreach (var bets in playerBets)
             {
@@ -265,12 +265,12 @@ namespace Lucky16Cards
                 // targets. Entries with no spot still count.
                 if (bets.bet == null || !bets.bet.isSpecialBet)
                 {
-                    totalBetAmoutn += bets.amount;
+                    totalBetAmount += bets.amount;
                 }
                
             }
 
-            return totalBetAmoutn;
+            return totalBetAmount;
         }
 
         public string TotalBetToString()

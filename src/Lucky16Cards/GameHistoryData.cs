@@ -48,20 +48,20 @@ public class GameHistoryData : MonoBehaviour
         wonText.text = data.won.ToString();
         endText.text = data.end.ToString();
         statusText.text = data.statusName.ToString();
-        string rawDrawTime = data.tickettime;
+        string ticketTime = data.tickettime;
         string drawTime = data.drawtime; // "15:50:30"
 
         string datePart = "";
 
         // The date comes from the ticket time, taken as everything before the first space; for
         // "2024-01-05 15:49:10" with draw time "15:50:30" the label reads "2024-01-05 15:50:30".
-        if (!string.IsNullOrEmpty(rawDrawTime))
+        if (!string.IsNullOrEmpty(ticketTime))
         {
-            int spaceIndex = rawDrawTime.IndexOf(' ');
+            int spaceIndex = ticketTime.IndexOf(' ');
             // A leading space or no space yields no date, and the draw time is shown alone.
             if (spaceIndex > 0)
             {
-                datePart = rawDrawTime.Substring(0, spaceIndex);
+                datePart = ticketTime.Substring(0, spaceIndex);
             }
         }
 

@@ -57,9 +57,9 @@ namespace Lucky16Cards
         {
             // isFirst picks the special prefab for the highlighted entry. Every row is parented
             // under m_HistoryBaseParent.
-            var uihis = Instantiate(isFirst ? UIManager.Instance.historyPrefab_Special : UIManager.Instance.historyPrefab, m_HistoryBaseParent);
+            var historyRow = Instantiate(isFirst ? UIManager.Instance.historyPrefab_Special : UIManager.Instance.historyPrefab, m_HistoryBaseParent);
 
-            uihis.SetData(drawno, booster, time, this);
+            historyRow.SetData(drawno, booster, time, this);
             
         }
         

@@ -911,15 +911,15 @@ namespace Lucky16Cards
             // The sequence runs from the target down to 0. Counting up uses it reversed, so both
             // directions show the same steps, and the step count grows only with the logarithm of
             // the amount.
-            List<int> decayFactors = GenerateDecaySequence(Mathf.RoundToInt(targetAmount), 2f / 3f, 1);
+            List<int> decayValues = GenerateDecaySequence(Mathf.RoundToInt(targetAmount), 2f / 3f, 1);
             if (!countDown)
-                decayFactors.Reverse(); // Reverse the decay sequence to count up
+                decayValues.Reverse(); // Reverse the decay sequence to count up
 
             // Starting previousAmount at the first expected value means the first step plays no
             // tick, because it is not strictly past that value.
             int previousAmount = countDown ? Mathf.RoundToInt(targetAmount) : 0;
 
-            foreach (int amount in decayFactors)
+            foreach (int amount in decayValues)
             {
                 bool shouldPlayTick = false;
                 if (countDown && amount < previousAmount)
