@@ -45,11 +45,9 @@ namespace Lucky16Cards
 
         public void ClearAllData()
         {
-            var halfPeriods = m_HistoryBaseParent;
-
             // Destroy is deferred to the end of the frame, so the children stay visible to code
             // that runs in this same frame.
-            foreach (Transform t in halfPeriods)
+            foreach (Transform t in m_HistoryBaseParent)
             {
                 Destroy(t.gameObject);
             }
@@ -59,9 +57,9 @@ namespace Lucky16Cards
         {
             // isFirst picks the special prefab for the highlighted entry. Every row is parented
             // under m_HistoryBaseParent.
-            var uihis = Instantiate(isFirst ? UIManager.Instance.historyPrefab_Special : UIManager.Instance.historyPrefab, m_HistoryBaseParent);
+            var historyRow = Instantiate(isFirst ? UIManager.Instance.historyPrefab_Special : UIManager.Instance.historyPrefab, m_HistoryBaseParent);
 
-            uihis.SetData(drawno, booster, time, this);
+            historyRow.SetData(drawno, booster, time, this);
             
         }
         
