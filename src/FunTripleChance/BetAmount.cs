@@ -58,7 +58,7 @@ namespace FunTripleChance
             UIManager.Instance.StopBetWinGlow();
             UIManager.Instance.spineTripleFunController.DisableCenterAnim();
             UIManager.Instance.ClearRoulleteValue();
-                  if (BetManager.Instance.GetTotalBetAmount() >= 0) //fix active issue
+                  if (BetManager.Instance.GetTotalBetAmount() >= 0)
                     {
                         UIManager.Instance.GlowBetOk(true);
                     }
@@ -284,7 +284,7 @@ namespace FunTripleChance
                 betAmount = 0f;
                 SetCurrentBetAmountOnChips();
 
-                if (BetManager.Instance.GetTotalBetAmount() <= 1)  //fix active issue
+                if (BetManager.Instance.GetTotalBetAmount() <= 1)
                 {
                     UIManager.Instance.GlowBetOk(false);
                 }
