@@ -200,9 +200,8 @@ namespace FunTripleChance
             Debug.Log("🎯 Game ID for Fun Target: " + gameId);
             string userId = PlayerPrefs.GetString("UserId");
             string adminId = PlayerPrefs.GetString("AdminId");
-            string gameId1 = gameId;
             // Query values are appended as they are, without URL escaping.
-            string url = m_BaseUrl + m_GetLoadData + "?id=" + userId + "&gameId=" + gameId1+"&adminId="+adminId;
+            string url = m_BaseUrl + m_GetLoadData + "?id=" + userId + "&gameId=" + gameId+"&adminId="+adminId;
             Debug.Log("📡 Calling GetLoadData: " + url);
             StartCoroutine(GetRequest(url, ProcessGetLoadDataResponse));
         }
@@ -659,8 +658,7 @@ namespace FunTripleChance
         public void GetHistory(string gameId)
         {
             string adminId = PlayerPrefs.GetString("AdminId");
-            var gameId1 = gameId;
-            string url = m_BaseUrl + "/lastfiveresult?adminId=" + adminId + "&gameId=" + gameId1;
+            string url = m_BaseUrl + "/lastfiveresult?adminId=" + adminId + "&gameId=" + gameId;
             StartCoroutine(GetRequest(url, ProcessGameHistoryResponse));
         }
 
@@ -668,16 +666,14 @@ namespace FunTripleChance
         {
             
             string adminId = PlayerPrefs.GetString("AdminId");
-            var gameId1 = gameId;
-            string url = m_BaseUrl + "/winresult?adminId=" + adminId + "&gameId=" + gameId1;
+            string url = m_BaseUrl + "/winresult?adminId=" + adminId + "&gameId=" + gameId;
             StartCoroutine(GetRequest(url, ProcessWinResultResponse));
         }
 
         public void GetWinAmount()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            var gameId1 = gameId;
-            string url = m_BaseUrl + "/win?id=" + userId + "&gameId=" + gameId1;
+            string url = m_BaseUrl + "/win?id=" + userId + "&gameId=" + gameId;
             StartCoroutine(GetRequest(url, ProcessWinAmountResponse));
         }
 
@@ -879,10 +875,9 @@ namespace FunTripleChance
         public void SetTake()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            var gameId1 = gameId;
             string url = m_BaseUrl + m_Take;
             Debug.Log("SetTake POST URL: " + url);
-            string jsonBody = JsonUtility.ToJson(new TakeRequestBody { id = userId, gameId = gameId1 });
+            string jsonBody = JsonUtility.ToJson(new TakeRequestBody { id = userId, gameId = gameId });
             StartCoroutine(PostRequest(url, jsonBody, ProcessSetTakeResponse));
         }
 
@@ -1165,9 +1160,8 @@ namespace FunTripleChance
         {
 
             string userId = PlayerPrefs.GetString("UserId");
-            var gameId1 = gameId;
             string url = m_BaseUrl + "/getBetData?userId=" + userId +
-                         "&gameId=" + gameId1;
+                         "&gameId=" + gameId;
             Debug.Log("📡 Requesting Bet Data from: " + url);
             StartCoroutine(GetRequest(url, ProcessPreviousBetData));
         }
