@@ -502,11 +502,8 @@ namespace FunTripleChance
         /// Example: 1, 5, 6 glows Bet_156, Bet_56 and Bet_6, after the table page for the first
         /// digit is opened.
         /// </summary>
-        public void SetPrevWinValueGlow(int num1, int num2, int num3)
+        public void SetPrevWinValueGlow(int digit1, int digit2, int digit3)
         {
-            int digit1 = num1;
-            int digit2 = num2;
-            int digit3 = num3;
 
             triplesTableController.OpenBetTable(digit1);
 
@@ -520,11 +517,8 @@ namespace FunTripleChance
             StartSpriteChangeByName("Bet_" + buttonName3);
         }
 
-        public void SetWinValueGlow(int num1, int num2, int num3)
+        public void SetWinValueGlow(int digit1, int digit2, int digit3)
         {
-            int digit1 = num1;
-            int digit2 = num2;
-            int digit3 = num3;
             triplesTableController.OpenBetTable(digit1);
 
             string buttonName1 = $"{digit1}{digit2}{digit3}"; // Example: Bet_156
