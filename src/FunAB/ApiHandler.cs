@@ -80,7 +80,7 @@ namespace FunAB
         public bool isTimerFrozen = false;
         private Coroutine timerCoroutine;
         public float currentTime;
-        private bool isOnce = false;
+        private bool isWinResultRequested = false;
 
         public string gameId;
         private bool hasSetLatestHistoryReward = false;
@@ -102,7 +102,7 @@ namespace FunAB
             public string type;
         }
 
-        private string winCartType;
+        private string winCardType;
         private string winColour;
 
         #endregion Win & Type & Colour
@@ -111,7 +111,7 @@ namespace FunAB
 
         public string m_AndarCard;
         public string m_BaharCard;
-        private string PrevWinColour, PrevWinNumber, PreWinType;
+        private string PrevWinColour, PrevWinNumber, PrevWinType;
         private string m_Balance = "/getbalance";
 
         #endregion Getter & Setter
@@ -328,7 +328,7 @@ namespace FunAB
             {
                 Debug.Log("🕛 Socket Timer reached 0. Local Timer also considered 0");
 
-                HandleFiveMinTime();
+                HandleFiveSecondTime();
             }
 
             if (!hasNoTouchBeenDisabled)
@@ -408,10 +408,10 @@ namespace FunAB
 
             if (time <= 5 && time >= 0)
             {
-                if (isOnce)
+                if (isWinResultRequested)
                     return;
 
-                isOnce = true;
+                isWinResultRequested = true;
 
                 float shuffleDuration = Mathf.Clamp(time, 1f, 5f);
                 UIManager.Instance.cardShuffle.totalShuffleDuration = shuffleDuration;
@@ -430,7 +430,7 @@ namespace FunAB
                 isBlinked = false;
                 noMoreBetsCalled = false;
                 alertTimerResetDone = false;
-                isOnce = false;
+                isWinResultRequested = false;
             }
 
             // Fill amount
@@ -515,7 +515,7 @@ namespace FunAB
             }
         }
 
-        private void HandleFiveMinTime()
+        private void HandleFiveSecondTime()
         {
             if (UIManager.Instance != null)
             {
@@ -670,7 +670,7 @@ namespace FunAB
 
         public string GetWinCardType()
         {
-            return winCartType;
+            return winCardType;
         }
 
         public string GetWinColour()
@@ -705,7 +705,7 @@ namespace FunAB
                 print("🎯 WIN-Card = " + cardToFlip);
                 print($"🎯 BOOSTER = {winBooster}");
                 winningValue = $"{colour}_{drawNo}";
-                winCartType = type;
+                winCardType = type;
                 winColour = colour;
 
                 Invoke("CardAnimation", 0.5f);
@@ -1112,21 +1112,21 @@ namespace FunAB
             PrevWinColour = colour;
         }
 
-        private void SetPrevWinNumber(string vaue)
+        private void SetPrevWinNumber(string value)
         {
-            PrevWinNumber = vaue;
+            PrevWinNumber = value;
         }
 
         private void SetPrevWinType(string type)
         {
-            PreWinType = type;
+            PrevWinType = type;
         }
 
         private string GetPrevWinColour() => PrevWinColour;
 
         private string GetPrevWinNumber() => PrevWinNumber;
 
-        private string GetPrevWinType() => PreWinType;
+        private string GetPrevWinType() => PrevWinType;
 
         private void ProcessPreviousWinNumberResponse(string json)
         {
