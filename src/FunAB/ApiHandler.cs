@@ -544,8 +544,7 @@ namespace FunAB
         public void GetWinAmount()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameid = this.gameId;
-            string url = $"{m_BaseUrl}/win?id={userId}&gameId={gameid}";
+            string url = $"{m_BaseUrl}/win?id={userId}&gameId={gameId}";
             StartCoroutine(GetRequest(url, ProcessWinAmountResponse));
         }
 
@@ -951,8 +950,7 @@ namespace FunAB
         public void GetPreviousBetData()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameIdString = this.gameId;
-            string url = $"{m_BaseUrl}/getBetData?userId={userId}&gameId={gameIdString}";
+            string url = $"{m_BaseUrl}/getBetData?userId={userId}&gameId={gameId}";
             Debug.Log("📡 Requesting Bet Data from: " + url);
             BetManager.Instance.ClearPlayerBetsAndNoReturnCoins();
             StartCoroutine(GetRequest(url, ProcessPreviousBetData));
@@ -1100,9 +1098,8 @@ namespace FunAB
         public void CheckPreviousWinNumber()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameIdString = gameId;
 
-            string url = $"{m_BaseUrl}/getlastwinnumber?userId={userId}&gameId={gameIdString}";
+            string url = $"{m_BaseUrl}/getlastwinnumber?userId={userId}&gameId={gameId}";
             Debug.Log("📡 Checking Previous Win Number: " + url);
             StartCoroutine(GetRequest(url, ProcessPreviousWinNumberResponse));
         }
@@ -1175,9 +1172,8 @@ namespace FunAB
         private void FetchAndCheckWinLabels()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameIdString = gameId;
 
-            string url = $"{m_BaseUrl}/getBetData?userId={userId}&gameId={gameIdString}";
+            string url = $"{m_BaseUrl}/getBetData?userId={userId}&gameId={gameId}";
             StartCoroutine(GetRequest(url, CheckWinLabel));
         }
 
