@@ -377,8 +377,7 @@ namespace FunAB
 
         public string TotalBetToString()
         {
-            float totalBet = GetTotalBetAmount();
-            return totalBet.ToString();
+            return GetTotalBetAmount().ToString();
         }
 
         /// <summary>

@@ -406,7 +406,7 @@ namespace FunAB
         /// </summary>
         void TitleAnimate()
         {
-            Sequence seq = DOTween.Sequence()
+            DOTween.Sequence()
               .Append(Fun.transform.DOScale(1.15f, 0.7f))
               .Append(Fun.transform.DOScale(1f, 0.7f))
               .Append(Ab.transform.DOScale(1.15f, 0.7f))
