@@ -749,9 +749,8 @@ namespace FunAB
         public void SetTake()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            var gameIdString = this.gameId;
             string url = m_BaseUrl + m_Take;
-            string jsonBody = JsonUtility.ToJson(new TakeRequestBody { id = userId, gameId = gameIdString });
+            string jsonBody = JsonUtility.ToJson(new TakeRequestBody { id = userId, gameId = gameId });
             StartCoroutine(PostRequest(url, jsonBody, ProcessSetTakeResponse));
         }
 
@@ -850,12 +849,11 @@ namespace FunAB
         {
             string userId = PlayerPrefs.GetString("UserId");
             string adminId = PlayerPrefs.GetString("AdminId");
-            var gameIdString = this.gameId;
             var body = new CreateBetBody
             {
                 userId = userId,
                 adminId = adminId,
-                gameId = gameIdString,
+                gameId = gameId,
                 totalBet = totalBet,
                 draws = draws
             };
