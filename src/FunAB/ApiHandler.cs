@@ -80,7 +80,7 @@ namespace FunAB
         public bool isTimerFrozen = false;
         private Coroutine timerCoroutine;
         public float currentTime;
-        private bool isOnce = false;
+        private bool isWinResultRequested = false;
 
         public string gameId;
         private bool hasSetLatestHistoryReward = false;
@@ -102,7 +102,7 @@ namespace FunAB
             public string type;
         }
 
-        private string winCartType;
+        private string winCardType;
         private string winColour;
 
         #endregion Win & Type & Colour
@@ -111,7 +111,7 @@ namespace FunAB
 
         public string m_AndarCard;
         public string m_BaharCard;
-        private string PrevWinColour, PrevWinNumber, PreWinType;
+        private string PrevWinColour, PrevWinNumber, PrevWinType;
         private string m_Balance = "/getbalance";
 
         #endregion Getter & Setter
@@ -328,7 +328,7 @@ namespace FunAB
             {
                 Debug.Log("🕛 Socket Timer reached 0. Local Timer also considered 0");
 
-                HandleFiveMinTime();
+                HandleFiveSecondTime();
             }
 
             if (!hasNoTouchBeenDisabled)
@@ -408,10 +408,10 @@ namespace FunAB
 
             if (time <= 5 && time >= 0)
             {
-                if (isOnce)
+                if (isWinResultRequested)
                     return;
 
-                isOnce = true;
+                isWinResultRequested = true;
 
                 float shuffleDuration = Mathf.Clamp(time, 1f, 5f);
                 UIManager.Instance.cardShuffle.totalShuffleDuration = shuffleDuration;
@@ -430,7 +430,7 @@ namespace FunAB
                 isBlinked = false;
                 noMoreBetsCalled = false;
                 alertTimerResetDone = false;
-                isOnce = false;
+                isWinResultRequested = false;
             }
 
             // Fill amount
@@ -515,7 +515,7 @@ namespace FunAB
             }
         }
 
-        private void HandleFiveMinTime()
+        private void HandleFiveSecondTime()
         {
             if (UIManager.Instance != null)
             {
@@ -544,8 +544,7 @@ namespace FunAB
         public void GetWinAmount()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameid = this.gameId;
-            string url = $"{m_BaseUrl}/win?id={userId}&gameId={gameid}";
+            string url = $"{m_BaseUrl}/win?id={userId}&gameId={gameId}";
             StartCoroutine(GetRequest(url, ProcessWinAmountResponse));
         }
 
@@ -670,7 +669,7 @@ namespace FunAB
 
         public string GetWinCardType()
         {
-            return winCartType;
+            return winCardType;
         }
 
         public string GetWinColour()
@@ -705,7 +704,7 @@ namespace FunAB
                 print("🎯 WIN-Card = " + cardToFlip);
                 print($"🎯 BOOSTER = {winBooster}");
                 winningValue = $"{colour}_{drawNo}";
-                winCartType = type;
+                winCardType = type;
                 winColour = colour;
 
                 Invoke("CardAnimation", 0.5f);
@@ -750,9 +749,8 @@ namespace FunAB
         public void SetTake()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            var gameIdString = this.gameId;
             string url = m_BaseUrl + m_Take;
-            string jsonBody = JsonUtility.ToJson(new TakeRequestBody { id = userId, gameId = gameIdString });
+            string jsonBody = JsonUtility.ToJson(new TakeRequestBody { id = userId, gameId = gameId });
             StartCoroutine(PostRequest(url, jsonBody, ProcessSetTakeResponse));
         }
 
@@ -851,12 +849,11 @@ namespace FunAB
         {
             string userId = PlayerPrefs.GetString("UserId");
             string adminId = PlayerPrefs.GetString("AdminId");
-            var gameIdString = this.gameId;
             var body = new CreateBetBody
             {
                 userId = userId,
                 adminId = adminId,
-                gameId = gameIdString,
+                gameId = gameId,
                 totalBet = totalBet,
                 draws = draws
             };
@@ -951,8 +948,7 @@ namespace FunAB
         public void GetPreviousBetData()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameIdString = this.gameId;
-            string url = $"{m_BaseUrl}/getBetData?userId={userId}&gameId={gameIdString}";
+            string url = $"{m_BaseUrl}/getBetData?userId={userId}&gameId={gameId}";
             Debug.Log("📡 Requesting Bet Data from: " + url);
             BetManager.Instance.ClearPlayerBetsAndNoReturnCoins();
             StartCoroutine(GetRequest(url, ProcessPreviousBetData));
@@ -1100,9 +1096,8 @@ namespace FunAB
         public void CheckPreviousWinNumber()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameIdString = gameId;
 
-            string url = $"{m_BaseUrl}/getlastwinnumber?userId={userId}&gameId={gameIdString}";
+            string url = $"{m_BaseUrl}/getlastwinnumber?userId={userId}&gameId={gameId}";
             Debug.Log("📡 Checking Previous Win Number: " + url);
             StartCoroutine(GetRequest(url, ProcessPreviousWinNumberResponse));
         }
@@ -1112,21 +1107,21 @@ namespace FunAB
             PrevWinColour = colour;
         }
 
-        private void SetPrevWinNumber(string vaue)
+        private void SetPrevWinNumber(string value)
         {
-            PrevWinNumber = vaue;
+            PrevWinNumber = value;
         }
 
         private void SetPrevWinType(string type)
         {
-            PreWinType = type;
+            PrevWinType = type;
         }
 
         private string GetPrevWinColour() => PrevWinColour;
 
         private string GetPrevWinNumber() => PrevWinNumber;
 
-        private string GetPrevWinType() => PreWinType;
+        private string GetPrevWinType() => PrevWinType;
 
         private void ProcessPreviousWinNumberResponse(string json)
         {
@@ -1175,9 +1170,8 @@ namespace FunAB
         private void FetchAndCheckWinLabels()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameIdString = gameId;
 
-            string url = $"{m_BaseUrl}/getBetData?userId={userId}&gameId={gameIdString}";
+            string url = $"{m_BaseUrl}/getBetData?userId={userId}&gameId={gameId}";
             StartCoroutine(GetRequest(url, CheckWinLabel));
         }
 
