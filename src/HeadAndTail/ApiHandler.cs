@@ -311,9 +311,7 @@ namespace HeadAndTail
             string userId = PlayerPrefs.GetString("UserId");
             string adminId = PlayerPrefs.GetString("AdminId");
 
-            string gameIdToUse = gameId;
-
-            string url = m_BaseUrl + m_GetLoadData + "?id=" + userId + "&gameId=" + gameIdToUse + "&adminId=" + adminId;
+            string url = m_BaseUrl + m_GetLoadData + "?id=" + userId + "&gameId=" + gameId + "&adminId=" + adminId;
 
             StartCoroutine(GetRequest(url, ProcessGetLoadDataResponse));
         }
@@ -761,7 +759,6 @@ namespace HeadAndTail
         public void GetWinAmount()
         {
             string id = PlayerPrefs.GetString("UserId");
-            string gameId = this.gameId;
             string url = m_BaseUrl + "/win?id=" + id + "&gameId=" + gameId;
             StartCoroutine(GetRequest(url, ProcessWinAmountResponse));
         }
@@ -919,7 +916,6 @@ namespace HeadAndTail
         public void SetTake()
         {
             string id = PlayerPrefs.GetString("UserId");
-            string gameId = this.gameId;
 
             string url = m_BaseUrl + m_Take;
 
@@ -999,9 +995,7 @@ namespace HeadAndTail
            
             string adminId = PlayerPrefs.GetString("AdminId");
 
-            string gameIdToUse = gameId;
-
-            string url = m_BaseUrl + "/checkwheel?adminId=" + adminId + "&gameId=" + gameIdToUse;
+            string url = m_BaseUrl + "/checkwheel?adminId=" + adminId + "&gameId=" + gameId;
 
             StartCoroutine(GetRequest(url, ProcessCheckWheelResponse));
         }
@@ -1041,8 +1035,7 @@ namespace HeadAndTail
         public void CheckPreviousRandomNumber()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameIdToUse = gameId;
-            string url = m_BaseUrl + "/getlastwinnumber?userId=" + userId + "&gameId=" + gameIdToUse;
+            string url = m_BaseUrl + "/getlastwinnumber?userId=" + userId + "&gameId=" + gameId;
 
             StartCoroutine(GetRequest(url, ProcessPreviousRandomNumberResponse));
         }
@@ -1205,7 +1198,6 @@ namespace HeadAndTail
         public void GetPreviousBetData()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameId = this.gameId;
             string url = m_BaseUrl + "/getBetData?userId=" + userId + "&gameId=" + gameId;
             Debug.Log("📡 Requesting Bet Data from: " + url);
             StartCoroutine(GetRequest(url, ProcessPreviousBetData));
