@@ -856,14 +856,14 @@ namespace HeadAndTail
                 winBooster = response.data[0].booster;
 
                 var firstEntry = response.data[0];
-                string dno = firstEntry.drawno;
-                int bstr = firstEntry.booster;
+                string drawNo = firstEntry.drawno;
+                int booster = firstEntry.booster;
 
-                Debug.Log("WIN-NUMBER = " + dno);
-                Debug.Log("BOOSTER = " + bstr);
+                Debug.Log("WIN-NUMBER = " + drawNo);
+                Debug.Log("BOOSTER = " + booster);
 
 
-                winningNumber = dno;
+                winningNumber = drawNo;
 
                 Debug.LogError(".....Winning Number: " + winningNumber);
                 
