@@ -200,17 +200,17 @@ namespace HeadAndTail
             // closeHoldDuration (0.5 seconds) of accumulated frames loads the main menu.
             // Releasing, moving off the button, or the button becoming non-interactable resets the
             // timer to 0.
-            bool m_IsCloseButtonPressed = false;
+            bool isCloseButtonPressed = false;
             // TouchPhase.Began is not counted, so with touch input the first frame of contact does
             // not add hold time.
             if (Input.GetMouseButton(0) || (Input.touchCount > 0 && (Input.GetTouch(0).phase == TouchPhase.Stationary || Input.GetTouch(0).phase == TouchPhase.Moved)))
             {
                 if (IsPointerOverButton(m_CloseButton))
                 {
-                    m_IsCloseButtonPressed = true;
+                    isCloseButtonPressed = true;
                 }
             }
-            if (m_IsCloseButtonPressed && m_CloseButton.interactable == true)
+            if (isCloseButtonPressed && m_CloseButton.interactable == true)
             {
                 // Start a timer to simulate the hold
                 closeHoldTimer += Time.deltaTime;
@@ -721,11 +721,11 @@ namespace HeadAndTail
         public void StopSpriteChange()
         {
             DeActiveReBet();
-            foreach (Coroutine coroutines in activeSpriteCoroutines)
+            foreach (Coroutine coroutine in activeSpriteCoroutines)
             {
-                if (coroutines != null)
+                if (coroutine != null)
                 {
-                    StopCoroutine(coroutines);
+                    StopCoroutine(coroutine);
                 }
             }
             activeSpriteCoroutines.Clear();
