@@ -483,8 +483,8 @@ namespace HeadAndTail
             {
                 // Index 0 to 8 maps to keys 1 to 9, and index 9 maps to 0. A list longer than 10
                 // runs past the digit keys.
-                KeyCode key = (i == 9) ? KeyCode.Alpha0 : (KeyCode)(KeyCode.Alpha1 + i);
-                KeyCode keypadKey = (i == 9) ? KeyCode.Keypad0 : (KeyCode)(KeyCode.Keypad1 + i);
+                KeyCode key = (i == 9) ? KeyCode.Alpha0 : KeyCode.Alpha1 + i;
+                KeyCode keypadKey = (i == 9) ? KeyCode.Keypad0 : KeyCode.Keypad1 + i;
                 keyToBetMap[key] = allBetButtons[i];
                 keyToBetMap[keypadKey] = allBetButtons[i];
 
