@@ -464,7 +464,7 @@ namespace HeadAndTail
 
             foreach (var btn in UIManager.Instance.m_BetableButtons)
             {
-                if (btn != null && btn.interactable && btn.gameObject.activeInHierarchy && btn.gameObject == (mapped as Component).gameObject)
+                if (btn != null && btn.interactable && btn.gameObject.activeInHierarchy && btn.gameObject == mapped.gameObject)
                 {
                     return true;
                 }
