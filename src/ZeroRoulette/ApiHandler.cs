@@ -296,10 +296,10 @@ namespace ZeroRoulette
 
         public void GetLoadData()
         {
-            // Step 1: Get Selected Game Name
+            // Get Selected Game Name
             string selectedGame = PlayerPrefs.GetString("SelectedGame", "None");
 
-            // Step 2: Map to Game ID using Dictionary
+            // Map to Game ID using Dictionary
             gameId = SELSAVIO.GameDataManager.GetGameId(selectedGame);
             Debug.Log("🎯 Game ID for Fun Target: " + gameId);
 
