@@ -1196,7 +1196,7 @@ namespace ZeroRoulette
                     // A missing updatedBalance becomes 0. This local copy is what PlayerData reads
                     // when it is told to use the updated value.
                     int balance = response["updatedBalance"]?.Value<int>() ?? 0;
-                    playerBalance = (float)balance;
+                    playerBalance = balance;
 
 
 

@@ -330,7 +330,7 @@ namespace ZeroRoulette
                     // example 10 over 5 numbers gives 2. With no numbers it receives the full
                     // amount.
                     int targetNums = previousBetData.bet.BetValues.Count;
-                    float perNumAmount = targetNums > 0 ? (float)previousBetData.amount / targetNums : (float)previousBetData.amount;
+                    float perNumAmount = targetNums > 0 ? previousBetData.amount / targetNums : previousBetData.amount;
 
                     previousBetData.bet.ApplyPreviousNeighbourBet(perNumAmount);
                 }
