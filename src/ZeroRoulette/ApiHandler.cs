@@ -306,9 +306,8 @@ namespace ZeroRoulette
 
             string userId = PlayerPrefs.GetString("UserId");  
             string adminId = PlayerPrefs.GetString("AdminId");
-            string dynamicGameId = gameId;  
 
-            string apiUrl = $"{m_BaseUrl}{m_GetLoadData}?id={userId}&gameId={dynamicGameId}&adminId={adminId}";
+            string apiUrl = $"{m_BaseUrl}{m_GetLoadData}?id={userId}&gameId={gameId}&adminId={adminId}";
             Debug.Log("📡 Calling GetLoadData: " + apiUrl);
 
             StartCoroutine(GetRequest(apiUrl, ProcessGetLoadDataResponse));
@@ -858,8 +857,7 @@ namespace ZeroRoulette
         {
             string userId = PlayerPrefs.GetString("UserId");
 
-            string dynamicGameId = gameId;
-            var url = m_BaseUrl + "/win?id=" + userId + "&gameId=" + dynamicGameId;
+            var url = m_BaseUrl + "/win?id=" + userId + "&gameId=" + gameId;
 
             StartCoroutine(GetRequest(url, ProcessWinAmountResponse));
         }
@@ -1135,7 +1133,6 @@ namespace ZeroRoulette
         public void SetTake()
         {
             var userId = PlayerPrefs.GetString("UserId");
-            var dynamicGameId = gameId;
 
 
             var url = m_BaseUrl + m_Take;
@@ -1144,7 +1141,7 @@ namespace ZeroRoulette
             TakeRequestBody requestBody = new TakeRequestBody
             {
                 id = userId,
-                gameId = dynamicGameId
+                gameId = gameId
             };
 
 
@@ -1357,9 +1354,8 @@ namespace ZeroRoulette
 
             string userId = PlayerPrefs.GetString("UserId");
 
-            string dynamicGameId = gameId;
 
-            var url = m_BaseUrl + "/getBetData?userId=" + userId + "&gameId=" + dynamicGameId;
+            var url = m_BaseUrl + "/getBetData?userId=" + userId + "&gameId=" + gameId;
 
             // Local bets are cleared before the request, so the restored data replaces them
             // instead of adding to them.
@@ -1535,11 +1531,10 @@ namespace ZeroRoulette
 
                                 UIManager.Instance.SetWinGlow(winningNumber1);
 
-                                string winningCheckNumber = winningNumber1;
                                 // Mirrors the history mapping so the wheel and history agree on
                                 // one number: "00" becomes 37 and every other value is parsed as
                                 // an integer.
-                                latestHistoryReward = (winningCheckNumber == "00") ? 37 : int.Parse(winningCheckNumber);
+                                latestHistoryReward = (winningNumber1 == "00") ? 37 : int.Parse(winningNumber1);
                                 UIManager.Instance.spineRoulleteController.SetInitialAnim(latestHistoryReward);
 
 
