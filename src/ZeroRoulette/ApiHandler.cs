@@ -912,9 +912,9 @@ namespace ZeroRoulette
                         // This reads the latest (last) entry, whatever the length of the list. The
                         // start is applied once, and only when no earlier bet is restoring the
                         // wheel instead.
-                        String waitResultNumber = data.data[data.data.Length - 1].drawno;
+                        String latestResultNumber = data.data[data.data.Length - 1].drawno;
 
-                        latestHistoryReward = (waitResultNumber == "00") ? 37 : int.Parse(waitResultNumber);
+                        latestHistoryReward = (latestResultNumber == "00") ? 37 : int.Parse(latestResultNumber);
                         UIManager.Instance.spineRoulleteController.SetInitialAnim(latestHistoryReward);
                     }
 
@@ -1479,8 +1479,8 @@ namespace ZeroRoulette
                 }
 
                 // Check if the data object is empty (using newtonsoft.json)
-                JObject dataArray = dataToken as JObject;
-                if (dataArray == null || dataArray.Count == 0) // Check if it's empty
+                JObject dataObj = dataToken as JObject;
+                if (dataObj == null || dataObj.Count == 0) // Check if it's empty
                 {
                     Debug.LogError("NO DATA ❕ The data array is empty.");
                     isPrevBetDataValue = false;
@@ -1502,7 +1502,7 @@ namespace ZeroRoulette
 
                 bool hasEnteredOnce = false;
 
-                foreach (var drawKvp in dataArray)
+                foreach (var drawKvp in dataObj)
                 {
                     string key = drawKvp.Key;
                     float totalBetAmount = 0f;
@@ -1521,20 +1521,20 @@ namespace ZeroRoulette
                         if (hasEnteredOnce == false)
                         {
 
-                            var winningNumber1 = draw["resultDrawno"]?.ToString();
-                            Debug.LogError("Prev Checkl: " + winningNumber1);
+                            var resultDrawno = draw["resultDrawno"]?.ToString();
+                            Debug.LogError("Prev Checkl: " + resultDrawno);
                             Debug.LogError("History Checkl: " + latestHistoryReward);
 
 
-                            if (!string.IsNullOrEmpty(winningNumber1))
+                            if (!string.IsNullOrEmpty(resultDrawno))
                             {
 
-                                UIManager.Instance.SetWinGlow(winningNumber1);
+                                UIManager.Instance.SetWinGlow(resultDrawno);
 
                                 // Mirrors the history mapping so the wheel and history agree on
                                 // one number: "00" becomes 37 and every other value is parsed as
                                 // an integer.
-                                latestHistoryReward = (winningNumber1 == "00") ? 37 : int.Parse(winningNumber1);
+                                latestHistoryReward = (resultDrawno == "00") ? 37 : int.Parse(resultDrawno);
                                 UIManager.Instance.spineRoulleteController.SetInitialAnim(latestHistoryReward);
 
 
