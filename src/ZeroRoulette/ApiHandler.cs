@@ -296,19 +296,18 @@ namespace ZeroRoulette
 
         public void GetLoadData()
         {
-            // Step 1: Get Selected Game Name
+            // Get Selected Game Name
             string selectedGame = PlayerPrefs.GetString("SelectedGame", "None");
 
-            // Step 2: Map to Game ID using Dictionary
+            // Map to Game ID using Dictionary
             gameId = SELSAVIO.GameDataManager.GetGameId(selectedGame);
             Debug.Log("🎯 Game ID for Fun Target: " + gameId);
 
 
             string userId = PlayerPrefs.GetString("UserId");  
             string adminId = PlayerPrefs.GetString("AdminId");
-            string dynamicGameId = gameId;  
 
-            string apiUrl = $"{m_BaseUrl}{m_GetLoadData}?id={userId}&gameId={dynamicGameId}&adminId={adminId}";
+            string apiUrl = $"{m_BaseUrl}{m_GetLoadData}?id={userId}&gameId={gameId}&adminId={adminId}";
             Debug.Log("📡 Calling GetLoadData: " + apiUrl);
 
             StartCoroutine(GetRequest(apiUrl, ProcessGetLoadDataResponse));
@@ -858,8 +857,7 @@ namespace ZeroRoulette
         {
             string userId = PlayerPrefs.GetString("UserId");
 
-            string dynamicGameId = gameId;
-            var url = m_BaseUrl + "/win?id=" + userId + "&gameId=" + dynamicGameId;
+            var url = m_BaseUrl + "/win?id=" + userId + "&gameId=" + gameId;
 
             StartCoroutine(GetRequest(url, ProcessWinAmountResponse));
         }
@@ -914,9 +912,9 @@ namespace ZeroRoulette
                         // This reads the latest (last) entry, whatever the length of the list. The
                         // start is applied once, and only when no earlier bet is restoring the
                         // wheel instead.
-                        String waitResultNumber = data.data[data.data.Length - 1].drawno;
+                        String latestResultNumber = data.data[data.data.Length - 1].drawno;
 
-                        latestHistoryReward = (waitResultNumber == "00") ? 37 : int.Parse(waitResultNumber);
+                        latestHistoryReward = (latestResultNumber == "00") ? 37 : int.Parse(latestResultNumber);
                         UIManager.Instance.spineRoulleteController.SetInitialAnim(latestHistoryReward);
                     }
 
@@ -1135,7 +1133,6 @@ namespace ZeroRoulette
         public void SetTake()
         {
             var userId = PlayerPrefs.GetString("UserId");
-            var dynamicGameId = gameId;
 
 
             var url = m_BaseUrl + m_Take;
@@ -1144,7 +1141,7 @@ namespace ZeroRoulette
             TakeRequestBody requestBody = new TakeRequestBody
             {
                 id = userId,
-                gameId = dynamicGameId
+                gameId = gameId
             };
 
 
@@ -1196,7 +1193,7 @@ namespace ZeroRoulette
                     // A missing updatedBalance becomes 0. This local copy is what PlayerData reads
                     // when it is told to use the updated value.
                     int balance = response["updatedBalance"]?.Value<int>() ?? 0;
-                    playerBalance = (float)balance;
+                    playerBalance = balance;
 
 
 
@@ -1357,9 +1354,8 @@ namespace ZeroRoulette
 
             string userId = PlayerPrefs.GetString("UserId");
 
-            string dynamicGameId = gameId;
 
-            var url = m_BaseUrl + "/getBetData?userId=" + userId + "&gameId=" + dynamicGameId;
+            var url = m_BaseUrl + "/getBetData?userId=" + userId + "&gameId=" + gameId;
 
             // Local bets are cleared before the request, so the restored data replaces them
             // instead of adding to them.
@@ -1483,8 +1479,8 @@ namespace ZeroRoulette
                 }
 
                 // Check if the data object is empty (using newtonsoft.json)
-                JObject dataArray = dataToken as JObject;
-                if (dataArray == null || dataArray.Count == 0) // Check if it's empty
+                JObject dataObj = dataToken as JObject;
+                if (dataObj == null || dataObj.Count == 0) // Check if it's empty
                 {
                     Debug.LogError("NO DATA ❕ The data array is empty.");
                     isPrevBetDataValue = false;
@@ -1506,7 +1502,7 @@ namespace ZeroRoulette
 
                 bool hasEnteredOnce = false;
 
-                foreach (var drawKvp in dataArray)
+                foreach (var drawKvp in dataObj)
                 {
                     string key = drawKvp.Key;
                     float totalBetAmount = 0f;
@@ -1525,21 +1521,20 @@ namespace ZeroRoulette
                         if (hasEnteredOnce == false)
                         {
 
-                            var winningNumber1 = draw["resultDrawno"]?.ToString();
-                            Debug.LogError("Prev Checkl: " + winningNumber1);
+                            var resultDrawno = draw["resultDrawno"]?.ToString();
+                            Debug.LogError("Prev Checkl: " + resultDrawno);
                             Debug.LogError("History Checkl: " + latestHistoryReward);
 
 
-                            if (!string.IsNullOrEmpty(winningNumber1))
+                            if (!string.IsNullOrEmpty(resultDrawno))
                             {
 
-                                UIManager.Instance.SetWinGlow(winningNumber1);
+                                UIManager.Instance.SetWinGlow(resultDrawno);
 
-                                string winningCheckNumber = winningNumber1;
                                 // Mirrors the history mapping so the wheel and history agree on
                                 // one number: "00" becomes 37 and every other value is parsed as
                                 // an integer.
-                                latestHistoryReward = (winningCheckNumber == "00") ? 37 : int.Parse(winningCheckNumber);
+                                latestHistoryReward = (resultDrawno == "00") ? 37 : int.Parse(resultDrawno);
                                 UIManager.Instance.spineRoulleteController.SetInitialAnim(latestHistoryReward);
 
 
