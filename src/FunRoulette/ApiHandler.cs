@@ -188,9 +188,8 @@ namespace FunRoulette
             Debug.Log("🎯 Game ID for Fun Target: " + gameId);
             string userId = PlayerPrefs.GetString("UserId");
             string adminId = PlayerPrefs.GetString("AdminId");
-            string _gameId = gameId;
 
-            string url = $"{m_BaseUrl}{m_GetLoadData}?id={userId}&gameId={_gameId}&adminId={adminId}";
+            string url = $"{m_BaseUrl}{m_GetLoadData}?id={userId}&gameId={gameId}&adminId={adminId}";
             Debug.Log("📡 Calling GetLoadData: " + url);
             StartCoroutine(GetRequest(url, ProcessGetLoadDataResponse));
         }
@@ -615,8 +614,7 @@ namespace FunRoulette
         public void GetWinAmount()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string _gameId = gameId;
-            string url = m_BaseUrl + "/win?id=" + userId + "&gameId=" + _gameId;
+            string url = m_BaseUrl + "/win?id=" + userId + "&gameId=" + gameId;
             StartCoroutine(GetRequest(url, ProcessWinAmountResponse));
         }
 
@@ -739,12 +737,11 @@ namespace FunRoulette
         public void SetTake()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string _gameId = gameId;
             string url = m_BaseUrl + m_Take;
             string body = JsonUtility.ToJson(new TakeRequestBody
             {
                 id = userId,
-                gameId = _gameId
+                gameId = gameId
             });
 
             StartCoroutine(PostRequest(url, body, ProcessSetTakeResponse));
@@ -1021,8 +1018,7 @@ namespace FunRoulette
         public void GetPreviousBetData()
         {
             string userId = PlayerPrefs.GetString("UserId");
-            string gameId1 = gameId;
-            string url = m_BaseUrl + "/getBetData?userId=" + userId + "&gameId=" + gameId1;
+            string url = m_BaseUrl + "/getBetData?userId=" + userId + "&gameId=" + gameId;
             // Local bets are cleared before the request, so they stay cleared even if the request
             // fails.
             BetManager.Instance.ClearPlayerBetsAndNoReturnCoins();
