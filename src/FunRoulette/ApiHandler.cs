@@ -260,7 +260,7 @@ namespace FunRoulette
                         // one-second tick phase.
                         if (totalSecondsFromServer != currentTime || timerCoroutine == null)
                         {
-                            currentTime = (float)totalSecondsFromServer;
+                            currentTime = totalSecondsFromServer;
                             if (timerCoroutine != null)
                             {
                                 StopCoroutine(timerCoroutine);

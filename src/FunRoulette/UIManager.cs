@@ -903,7 +903,7 @@ namespace FunRoulette
         {
             // The same decay list serves both directions. Counting up reverses it, so the big
             // jumps come at the end of the run instead of the start.
-            List<int> decayValues = GenerateDecaySequence((int)Mathf.RoundToInt(targetAmount));
+            List<int> decayValues = GenerateDecaySequence(Mathf.RoundToInt(targetAmount));
             if (!countDown)
             {
                 decayValues.Reverse();
@@ -912,7 +912,7 @@ namespace FunRoulette
             // previousAmount starts at the far end of the run, so the first step ticks only if it
             // moves away from that value. On a count-down the first value equals the target, so it
             // makes no tick.
-            int previousAmount = countDown ? (int)Mathf.RoundToInt(targetAmount) : 0;
+            int previousAmount = countDown ? Mathf.RoundToInt(targetAmount) : 0;
 
             foreach (int value in decayValues)
             {
