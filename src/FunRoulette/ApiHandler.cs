@@ -309,7 +309,7 @@ namespace FunRoulette
                 // clears the flag.
                 if (currentTime < 0)
                 {
-                    // 🧠 1️⃣ Check if the first round is already completed
+                    // 🧠 Check if the first round is already completed
                     bool firstRound = PlayerPrefs.GetInt("FirstRoundCompletedRoulletee", 0) == 1;
 
                     // 🛑 FREEZE only if the first round is completed AND winAmount > 0
