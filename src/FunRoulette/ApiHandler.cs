@@ -1169,14 +1169,14 @@ namespace FunRoulette
                         // with "00" stored as 37.
                         if (!first)
                         {
-                            string pRes = bet["resultDrawno"]?.ToString();
-                            Debug.LogError($"Prev Checkl: {pRes}");
+                            string resultDrawno = bet["resultDrawno"]?.ToString();
+                            Debug.LogError($"Prev Checkl: {resultDrawno}");
                             Debug.LogError($"History Checkl: {latestHistoryReward}");
 
-                            if (!string.IsNullOrEmpty(pRes))
+                            if (!string.IsNullOrEmpty(resultDrawno))
                             {
-                                UIManager.Instance.SetWinGlow(pRes);
-                                latestHistoryReward = (pRes == "00" ? 37 : int.Parse(pRes));
+                                UIManager.Instance.SetWinGlow(resultDrawno);
+                                latestHistoryReward = (resultDrawno == "00" ? 37 : int.Parse(resultDrawno));
                             }
                             else
                             {
